@@ -1,0 +1,6 @@
+/// <summary>
+/// This class has no members.
+/// </summary>
+public class VeldaVelUtils
+{
+}

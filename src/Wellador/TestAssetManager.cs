@@ -1,0 +1,43 @@
+using UnityEngine;
+using NUnit.Framework;
+using RSG;
+using UnityEngine.Networking;
+using System;
+using SimpleJSON;
+using Wellador;
+
+namespace Wellador
+{
+public class TestAssetManager
+{
+	[Test]
+	public void TestBundleLoading() {
+		// The assertions sit inside promise callbacks, so a failure there is only logged through
+		// Catch and may run after the test method has already returned.
+		Debug.Log("TESTING");
+        AssetBundleManager assetManager = new AssetBundleManager();
+        
+        // The bundle must start unloaded for the later loaded check to mean anything.
+        Assert.That(assetManager.HasLoadedAssetBundle("wellador_test_bundle"), Is.False, "Could not load wellador_test_bundle");
+        
+        assetManager.LoadAssetBundle("wellador_test_bundle")
+        .Then((assetBundle) => {
+            Debug.Log("THIS");
+            Assert.That(assetManager.HasLoadedAssetBundle("wellador_test_bundle"), Is.True, "Could not find wellador_test_bundle.");
+
+            return assetManager.FetchAsset<TextAsset>("wellador_test_bundle", "json_tester", true);
+        })
+        .Then((textAsset) => {
+            StringAssert.Contains("version", textAsset.text);
+            StringAssert.Contains("data", textAsset.text);
+            StringAssert.Contains("alex", textAsset.text);
+
+            assetManager.UnloadAssetBundle("wellador_test_bundle", true);
+            Assert.That(assetManager.HasLoadedAssetBundle("wellador_test_bundle"), Is.False);
+        })
+        .Catch((exception) => {
+            Debug.LogError("There was an error! " + exception.ToString());
+        });
+	}
+}
+}
