@@ -1,16 +1,12 @@
 using System;
 using VeldaVel;
-using VeldaVel.IAP;
 using GoogleMobileAds.Api;
 using Wellador;
 using RSG;
 using SceneSwitcher = VeldaVel.SceneSwitcher;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using DebugOverlay = VeldaVel.DebugOverlay;
-using UpgradeType = VeldaVel.UpgradeType;
 using SceneManager = Wellador.SceneManager;
 
 namespace VeldaVel

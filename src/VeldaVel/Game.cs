@@ -103,7 +103,7 @@ namespace VeldaVel
 
             // Only the player and quiz saves are removed; in-memory state stays until the app
             // restarts.
-            DebugOverlay.Log("Saves has been cleared. Restart the app.", showErrorString: true); 
+            DebugOverlay.Log("Saves has been cleared. Restart the app.", true); 
         }
 
         public IPromise LoadFameLevelsRecord(AssetBundleManager assetManager)

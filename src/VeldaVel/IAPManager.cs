@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Purchasing;
 using Wellador;
 using UnityEngine.UI;

@@ -137,7 +137,7 @@ namespace VeldaVel
 						}
 						Debug.Log (output);
 
-						inventoryIconDataList.Add(new InventoryIconData(ingredient.id, ingredient.name, sprite, extraSearchableStrings.ToArray()));
+						inventoryIconDataList.Add(new InventoryIconData(ingredient.id, ingredient.name, sprite, extraSearchableStrings.ToArray(), false));
 
 							// The details panel starts out showing the first ingredient that
 							// resolved to a record.

@@ -469,10 +469,9 @@ namespace VeldaVel
         if (storeItem.id == "watch_ad")
         {
           var adsManager = Game.GetComponent<AdsManager>();
-          // Asks for a reload of the video if none is ready, so a later tap may succeed.
-          if (!adsManager.CanShowVideoAd(retryLoadVideo: true, checkShouldRefreshVideoAd: true))
+          if (!adsManager.CanShowVideoAd())
           {
-            DebugOverlay.Log("AdsManager: ERROR. Cannot show video ad.", isError: true);
+            DebugOverlay.Log("AdsManager: ERROR. Cannot show video ad.", true);
             return;
           }
 
@@ -495,17 +494,17 @@ namespace VeldaVel
 
             var localizationVarsArr = new LocalizationVariables[] {
               null,
-              new LocalizationVariables(param1: rewardCount.ToString()),
+              new LocalizationVariables(rewardCount.ToString()),
               null
             };
 
-            NotificationScene.LocalizeThenCreateAndShow(localizationArr, localizationVarsArr, buttonAction1: () =>
+            NotificationScene.LocalizeThenCreateAndShow(localizationArr, localizationVarsArr, tToCallOnButton1Clicked: () =>
             {
               SceneManager.UnloadScene("NotificationScene");
               player.currentGemCount += rewardCount;
               Player.Save(player);
               UpdateGemCountLabel();
-            }, sfx: sfx, onTop: true);
+            }, audioClipToPlay: sfx);
           }, () =>
           {
             if (_currentStoreCategory == StoreCategory.GEMS)
@@ -569,10 +568,10 @@ namespace VeldaVel
 
           var localizationVarsArr = new LocalizationVariables[] {
             null,
-            new LocalizationVariables(param1: storeItem.name, param2: cost),
+            new LocalizationVariables(storeItem.name, cost),
           };
 
-          NotificationScene.LocalizeThenCreateAndShow(localizationArr, localizationVarsArr, buttonAction1: () =>
+          NotificationScene.LocalizeThenCreateAndShow(localizationArr, localizationVarsArr, tToCallOnButton1Clicked: () =>
           {
             ContinueWithPurchase(storeItem);
             SceneManager.UnloadScene("NotificationScene");
@@ -587,7 +586,7 @@ namespace VeldaVel
             "UI_CANCEL"
           };
 
-          NotificationScene.LocalizeThenCreateAndShow(localizationArr, buttonAction1: () =>
+          NotificationScene.LocalizeThenCreateAndShow(localizationArr, tToCallOnButton1Clicked: () =>
           {
             SceneManager.UnloadScene("NotificationScene");
             // Jumps straight to the gem packs so the player can buy more.
@@ -638,16 +637,13 @@ namespace VeldaVel
             }
 
             NotificationScene.CreateAndShow(
-              header: "ERROR!",
-              message: messageToShow,
-              buttonText1: "OK",
-              buttonText2: null,
-              sfx: null,
-              buttonAction1: null,
-              buttonAction2: null,
-              anchor: null,
-              onTop: false,
-              shouldParentToScene: false);
+              tTitleString: "ERROR!",
+              tMainString: messageToShow,
+              tButton1String: "OK",
+              tButton2String: null,
+              audioClipToPlay: null,
+              tToCallOnButton1Clicked: null,
+              tToCallOnButton2Clicked: null);
           }
         );
         // Gem packs are paid in money and granted in the callback, so the gem deduction below must
@@ -657,7 +653,7 @@ namespace VeldaVel
       else if (storeItem.category == "theme")
       {
         player.currentActiveTheme = splitedString[1];
-        player.purchasedThemes.Add(new BaseTheme(id: storeItem.id));
+        player.purchasedThemes.Add(new BaseTheme(storeItem.id));
         ReloadShownCategory();
         _reloadBaseScene = true;
       }
@@ -892,7 +888,7 @@ namespace VeldaVel
 
       if (_reloadBaseScene)
       {
-        SceneSwitcher.SwitchToBaseScene(null, needsToUnloadALotOfAssets: true);
+        SceneSwitcher.SwitchToBaseScene(null, true);
       }
       else
       {
@@ -919,7 +915,7 @@ namespace VeldaVel
       AssetBundleManager assetBundleManager = Game.GetComponent<AssetBundleManager>();
       foreach (string bundleType in bundleTypeList)
       {
-        assetBundleManager.UnloadAssetBundle(bundleType);
+        assetBundleManager.UnloadAssetBundle(bundleType, true);
       }
     }
 

@@ -37,8 +37,7 @@ namespace VeldaVel
 
         public void SetText(string str)
         {
-            // Writes to a TMP_Text on this object itself rather than loadingLabel.
-            GetComponent<TMP_Text>().text = str;
+            loadingLabel.text = str;
         }
 
         void Start()

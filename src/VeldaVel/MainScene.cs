@@ -72,7 +72,7 @@ namespace VeldaVel
           Game.instance.SetupLoadingOverlay();
           // Keeps the front canvas alive across the switch to the base scene.
           DontDestroyOnLoad(frontCanvas);
-          SceneSwitcher.SwitchToBaseScene(null, needsToUnloadALotOfAssets: false);
+          SceneSwitcher.SwitchToBaseScene(null, false);
           // Set only on success, so a failed chain leaves the flag false and lets the setup run
           // again.
           _hasFinishedPreSetup = true;

@@ -208,7 +208,7 @@ namespace VeldaVel
         /// Clears listeners so handlers passed in from other scenes are not held after the pop-up
         /// closes.
         /// </summary>
-        void OnDestroy()
+        protected override void OnDestroy()
         {
             base.OnDestroy();
             button1.onClick.RemoveAllListeners();

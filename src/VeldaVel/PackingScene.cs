@@ -172,7 +172,7 @@ namespace VeldaVel
 
                     if (roll < 50.0f)
                     {
-                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL SUCCESS!", debugOnly: true);
+                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL SUCCESS!", true);
                         Debug.Log("Roll success!");
 
                         selectedPostcard = generatedPostcard.postcard;
@@ -182,7 +182,7 @@ namespace VeldaVel
                     }
                     else
                     {
-                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL FAILED!", debugOnly: true);
+                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL FAILED!", true);
                     }
                 }
                 else
@@ -192,7 +192,7 @@ namespace VeldaVel
                     // Roll against the chance of success for a given condition
                     if (roll < generatedPostcard.successChance)
                     {
-                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL SUCCESS!", debugOnly: true);
+                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL SUCCESS!", true);
                         Debug.Log("Roll success!");
 
                         selectedPostcard = generatedPostcard.postcard;
@@ -200,7 +200,7 @@ namespace VeldaVel
                     }
                     else
                     {
-                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL FAILED!", debugOnly: true);
+                        DebugOverlay.Log(generatedPostcard.postcard.id + ": ROLL FAILED!", true);
                     }
                 }
             }
@@ -211,13 +211,13 @@ namespace VeldaVel
                 selectedPostcard = generatedPostcards[generatedPostcards.Length - 1].postcard;
             }
 
-            DebugOverlay.Log("Selected postcard: " + selectedPostcard.id, debugOnly: true);
+            DebugOverlay.Log("Selected postcard: " + selectedPostcard.id, true);
 
             TravelingChef travelingChef = new TravelingChef(_selectedChef.id, selectedPostcard);
             DebugOverlay.Log("Chef " + travelingChef.chefId + " will travel for " +
                 travelingChef.travelTime + "minutes (" + travelingChef.travelTime / 60.0f + "hrs); Started on " +
                 travelingChef.timeStartedTravel + " will end on " + travelingChef.timeToEndTravel + "Will send postcard on " +
-                travelingChef.timeToSendPostcard, debugOnly: true);
+                travelingChef.timeToSendPostcard, true);
             
             TravelManager.StartTravel(travelingChef);
             SceneSwitcher.SwitchToBaseScene(travelingChef.chefId);

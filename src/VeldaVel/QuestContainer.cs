@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using DG.Tweening;
 using Wellador;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Stores;
 using RSG;
 using TMPro;
 using UnityEngine;

@@ -276,7 +276,7 @@ namespace VeldaVel
                         tAssetManager.FetchAsset<Sprite>(
                             assetIds,
                             assetName,
-                            overrideWithLatest: false)
+                            cacheAssets: false)
                         .Done(asset =>
                         {
                             image.sprite = asset;
@@ -293,7 +293,7 @@ namespace VeldaVel
                 {
                     assetManager.FetchAsset<Sprite>("dishes_bundle",
                     quiz.dishImage,
-                    overrideWithLatest: false)
+                    cacheAssets: false)
                     .Done(asset =>
                     {
                         photoContainer.sprite = asset;
@@ -313,12 +313,12 @@ namespace VeldaVel
                 else if (_currentQuizType == QuizType.INGREDIENT)
                 {
                     string[] assetIds = new string[] { "ingredients_bundle" };
-                    // The ingredient picture is fetched with overrideWithLatest true, unlike the
+                    // The ingredient picture is cached (cacheAssets true), unlike the
                     // dish and trivia pictures.
                     assetManager.FetchAsset<Sprite>(
                         assetIds,
                         quiz.ingr,
-                        overrideWithLatest: true)
+                        cacheAssets: true)
                     .Done(asset =>
                     {
                         photoContainer.sprite = asset;
@@ -332,7 +332,7 @@ namespace VeldaVel
                     assetManager.FetchAsset<Sprite>(
                         assetIds,
                         assetName,
-                        overrideWithLatest: false)
+                        cacheAssets: false)
                     .Done(asset =>
                     {
                         photoContainer.sprite = asset;
@@ -1187,7 +1187,7 @@ namespace VeldaVel
                 // The sprite name comes from the lowercased medal name. For example, a member
                 // named GOLD gives "medal_gold".
                 string medalSpriteName = "medal_" + medalEarned.ToString().ToLower();
-                assetManager.FetchAsset<Sprite>("common_bundle", medalSpriteName, overrideWithLatest: false).Then(tSprite =>
+                assetManager.FetchAsset<Sprite>("common_bundle", medalSpriteName, cacheAssets: false).Then(tSprite =>
                 {
                     continueToQuizCompleteScene(tSprite, medalEarned);
                 })
@@ -1253,8 +1253,8 @@ namespace VeldaVel
         private void SwitchToBaseScene()
         {
             AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
-            assetManager.UnloadAssetBundle("quiz_scene_bundle");
-            assetManager.UnloadAssetBundle("chef_icons_bundle");
+            assetManager.UnloadAssetBundle("quiz_scene_bundle", true);
+            assetManager.UnloadAssetBundle("chef_icons_bundle", true);
             SceneSwitcher.SwitchToBaseScene(null, true);
         }
 
@@ -1264,8 +1264,8 @@ namespace VeldaVel
         private void SwitchToQuizListScene()
         {
             AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
-            assetManager.UnloadAssetBundle("quiz_scene_bundle");
-            assetManager.UnloadAssetBundle("chef_icons_bundle");
+            assetManager.UnloadAssetBundle("quiz_scene_bundle", true);
+            assetManager.UnloadAssetBundle("chef_icons_bundle", true);
             SceneSwitcher.SwitchToQuizListScene();
         }
 
@@ -1274,7 +1274,7 @@ namespace VeldaVel
             hintContainer.SetActive(false);
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
             // Unsubscribes from the swipe detector and the input field so they do not call into a
             // destroyed scene. The player may already be gone during shutdown, hence the null

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TMPro;
-using DG.Tweening;
 using Wellador;
 using UnityEngine.UI;
 
@@ -113,7 +112,7 @@ namespace VeldaVel
         if(medalType != MedalType.NONE)
         {
           string medalSpriteName = "medal_" + medalType.ToString().ToLower();
-          assetManager.FetchAsset<Sprite>("common_bundle", medalSpriteName, assetManager, true)
+          assetManager.FetchAsset<Sprite>("common_bundle", medalSpriteName, true, true)
             .Then(sprite => {            
               medalImage.sprite = sprite;
               medalImage.gameObject.SetActive(true);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using RSG;
 using Wellador;
-using FullInspector;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using TMPro;

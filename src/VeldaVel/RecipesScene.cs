@@ -233,8 +233,7 @@ namespace VeldaVel
                 // for each sprite that comes back.
                 return assetManager.FetchAssets<Sprite>(bundlesToCheck,
                                                         availableRecipeIds,
-                                                        checkForCachedFirst: true,
-                                                        cacheSprite: true);
+                                                        cacheAssets: true);
             }).Then((Sprite[] sprites) =>
             {
                 List<string> recipeTypes = new List<string>();
@@ -360,8 +359,7 @@ namespace VeldaVel
                 return assetManager.FetchAssets<Sprite>(
                     bundlesToCheck,
                     ingredientIds.ToArray(),
-                    checkForCachedFirst: true,
-                    cacheSprite: true);
+                    cacheAssets: true);
             }).Then(
                 (Sprite[] sprites) =>
                 {

@@ -185,8 +185,7 @@ namespace VeldaVel
 
                 assetBundleManager.FetchAsset<Sprite>(bundlesToCheck,
                                                    ingredientRewardId,
-                                                   checkForCachedFirst: true,
-                                                   cacheSprite: true)
+                                                   cacheAssets: true)
                 .Then((Sprite tSprite) =>
                 {
                     ingredientIcon.GetComponent<ImageWithTooltip>().SetTooltipText(MiscUtils.CapitalizeFirstLetters(ingredientRewardId));
@@ -207,8 +206,7 @@ namespace VeldaVel
                 // Chef portraits are looked up by the name pattern chef_<id>_portrait.
                 assetBundleManager.FetchAsset<Sprite>("chef_icons_bundle",
                                                        "chef_" + _chefRewardId + "_portrait",
-                                                       checkForCachedFirst: true,
-                                                       cacheSprite: true)
+                                                       cacheAssets: true)
                 .Then((Sprite tSprite) =>
                 {
                     Game.instance.chefRecords.GetRecordById(_chefRewardId).Match(
@@ -238,8 +236,7 @@ namespace VeldaVel
             string cardAssetName = "cardicon_" + fameLevel.fameGem;
             assetBundleManager.FetchAsset<Sprite>("common_bundle",
                         cardAssetName,
-                        checkForCachedFirst: true,
-                        cacheSprite: true)
+                        cacheAssets: true)
             .Then((Sprite sprite) =>
             {
                 fameLevelIcon.sprite = sprite;

@@ -1,6 +1,5 @@
 using RSG;
 using Wellador;
-using FullInspector;
 
 namespace VeldaVel {
 	/// <summary>

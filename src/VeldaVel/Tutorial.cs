@@ -1,6 +1,5 @@
 using System;
 using RSG;
-using FullInspector;
 
 namespace VeldaVel {
 	[System.Serializable]

@@ -76,8 +76,7 @@ namespace VeldaVel
             AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
 			assetManager.FetchAssets<Sprite>(BundleType.CHEF_POSES_BUNDLE,
 											 posesNeeded,
-											 checkForCachedFirst: false,
-											 cacheSprite: false)
+											 cacheAssets: false)
 			.Then((Sprite[] poseSprites) =>
 			{
 					_poseSpritesDict

@@ -23,12 +23,12 @@ namespace Wellador {
 			}
 		}
 
-		public IPromise<T> FetchAsset<T>(string assetBundleName, string assetName, bool cacheAssets, bool errorOnNotFound = true) where T : UnityEngine.Object {
+		public IPromise<T> FetchAsset<T>(string assetBundleName, string assetName, bool cacheAssets = true, bool errorOnNotFound = true) where T : UnityEngine.Object {
 			return FetchAsset<T>( new string[] { assetBundleName }, assetName, cacheAssets, errorOnNotFound);
 		}
 		
 		//attempts to fetch the asset based on the bundle names
-		public IPromise<T> FetchAsset<T>(string[] assetBundleNames, string assetName, bool cacheAssets, bool errorOnNotFound = true) where T : UnityEngine.Object {
+		public IPromise<T> FetchAsset<T>(string[] assetBundleNames, string assetName, bool cacheAssets = true, bool errorOnNotFound = true) where T : UnityEngine.Object {
 			var promise = new Promise<T>();
 			if (assetName == string.Empty) {
 				Debug.LogError("Received assetName as null!");
@@ -102,12 +102,12 @@ namespace Wellador {
 			return promise;
 		}
 		
-		public IPromise<T[]> FetchAssets<T>(string assetBundleName, string[] assetNames, bool cacheAssets, bool errorOnNotFound = true) where T : UnityEngine.Object {
+		public IPromise<T[]> FetchAssets<T>(string assetBundleName, string[] assetNames, bool cacheAssets = true, bool errorOnNotFound = true) where T : UnityEngine.Object {
 			return FetchAssets<T>(new string[] { assetBundleName }, assetNames, cacheAssets, errorOnNotFound);
 		}
 		
 		//Fetches a list of assets based on the bundle names
-		public IPromise<T[]> FetchAssets<T>(string[] assetBundleNames, string[] assetNames, bool cacheAssets, bool errorOnNotFound = true) where T : UnityEngine.Object {
+		public IPromise<T[]> FetchAssets<T>(string[] assetBundleNames, string[] assetNames, bool cacheAssets = true, bool errorOnNotFound = true) where T : UnityEngine.Object {
 			var promise = new Promise<T[]>();
 			if (loadedAssetBundles == null || loadedAssetBundles.Count <= 0) {
 				promise.Reject(new NullReferenceException());

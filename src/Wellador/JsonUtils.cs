@@ -142,9 +142,8 @@ namespace Wellador
                 }
             }
 
-            // With no match the field becomes an empty string; the key is not kept.
             if (localizedString == null) {
-                localizedString = string.Empty;
+                localizedString = key;
                 Debug.LogWarning("Could not get the string of " + key + " for given languages.");
             }
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using SimpleJSON;
 using System;
 using SafetyNet;
-using UnityEngine.Assertions;
 using RSG;
 
 namespace Wellador {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using NUnit.Framework;
 using RSG;
-using UnityEngine.Networking;
 using SimpleJSON;
 using Wellador;
 using DuoVia.FuzzyStrings;
