@@ -2,7 +2,8 @@
 // serialized field (public, or [SerializeField]) of a component that the stand-in builds gets what
 // Unity would deserialize, blank: a GameObject or Component reference a new child object named
 // after the field (carrying that component), an asset reference a blank asset named after the
-// field, arrays and lists empty, strings empty, [Serializable] classes and events new.
+// field, arrays and lists empty, strings empty, [Serializable] classes and events new; the stand-in's
+// own components get blank assets (an Image's sprite, a text's font).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -53,6 +54,16 @@ namespace UnityEngine
                 object blank = Blank(field.FieldType, field.Name, component.gameObject, depth);
                 if (blank != null && (value == null || (value is Object obj && obj == null))) {
                     field.SetValue(component, blank);
+                }
+            }
+            // The stand-in's own components keep their assets (an Image's sprite) in properties.
+            if (component.GetType().Assembly == _standIn) {
+                foreach (PropertyInfo property in component.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)) {
+                    Type type = property.PropertyType;
+                    if (property.CanWrite && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type)
+                        && type != typeof(GameObject) && property.GetValue(component) == null) {
+                        property.SetValue(component, Blank(type, property.Name, component.gameObject, depth));
+                    }
                 }
             }
         }
