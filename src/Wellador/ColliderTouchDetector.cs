@@ -53,6 +53,10 @@ namespace Wellador
             if (Physics.Raycast(ray, out hit)) {
                 Transform hitedObject = hit.transform;
                 Debug.Log("Has hit!" + hitedObject.gameObject.name);
+
+                if (onPressedCollider != null) {
+                    onPressedCollider(hitedObject);
+                }
             }
         }
 

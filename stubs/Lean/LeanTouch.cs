@@ -1,5 +1,5 @@
 // Lean Touch replacement: the dampening factor, 1 - e^(-dampening * deltaTime), the share of the
-// remaining movement applied in one frame (0 dampening applies it all at once).
+// remaining movement applied in one frame (a negative dampening applies it all at once).
 using System;
 
 namespace Lean.Touch
