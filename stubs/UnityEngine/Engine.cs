@@ -132,7 +132,7 @@ namespace UnityEngine
                     DestroyComponent(component);
                 }
                 gameObject.destroyed = true;
-                Transform parent = gameObject.transform.parent;
+                Transform parent = gameObject.transform.parentInternal;
                 if (parent != null) {
                     parent.children.Remove(gameObject.transform);
                 } else {
@@ -270,6 +270,7 @@ namespace UnityEngine
             }
             var sceneRoot = new GameObject(sceneName, false);
             sceneRoot.isPlaceholder = true;
+            sceneRoot.isSceneRoot = true;
             sceneRoot.sceneName = sceneName;
             roots.Add(sceneRoot);
             sceneRoot.AddComponent(sceneType, true);

@@ -13,6 +13,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal bool isPlaceholder;
+        internal bool isSceneRoot;
         internal string sceneName;
 
         public Transform transform { get; private set; }
@@ -45,7 +46,7 @@ namespace UnityEngine
                 if (destroyed || !activeSelfValue) {
                     return false;
                 }
-                Transform parent = transform.parent;
+                Transform parent = transform.parentInternal;
                 return parent == null || parent.gameObject.activeInHierarchy;
             }
         }

@@ -78,7 +78,7 @@ namespace UnityEngine
             if (gameObject == null) {
                 return;
             }
-            if (gameObject.transform.parent != null) {
+            if (gameObject.transform.parentInternal != null) {
                 Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects.");
                 return;
             }

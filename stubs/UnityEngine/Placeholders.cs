@@ -46,7 +46,7 @@ namespace UnityEngine
         internal static void Fill(Component component)
         {
             int depth = 0;
-            for (Transform t = component.transform; t.parent != null; t = t.parent) {
+            for (Transform t = component.transform; t.parentInternal != null; t = t.parentInternal) {
                 depth++;
             }
             foreach (FieldInfo field in SerializedFields(component.GetType())) {

@@ -30,10 +30,23 @@ namespace UnityEngine
             get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
         }
 
+        /// <summary>
+        /// A placeholder straight under a scene's root answers with a blank frame between them, made
+        /// the first time the code asks: a scene file holds such frames, and a field's frame is
+        /// never the scene itself.
+        /// </summary>
         public Transform parent {
-            get { return _parent; }
+            get {
+                if (_parent != null && gameObject.isPlaceholder && _parent.gameObject.isSceneRoot) {
+                    GameObject frame = Placeholders.MakeChild(_parent.gameObject, gameObject.name + "Frame");
+                    SetParent(frame.transform, false);
+                }
+                return _parent;
+            }
             set { SetParent(value); }
         }
+
+        internal Transform parentInternal { get { return _parent; } }
 
         public Transform root {
             get { return _parent == null ? this : _parent.root; }

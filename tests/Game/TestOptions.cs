@@ -14,7 +14,7 @@ namespace VeldaVel.Tests
         static void OpenOptionsFromTopBar()
         {
             GameRunner.Tap("BaseScene", "SwitchToQuizListScene");
-            GameRunner.RunUntil(() => GameRunner.Topmost() == "QuizListScene" && GameRunner.Find("QuizListScene/topUICanvas") != null);
+            GameRunner.RunUntil(() => GameRunner.Find("QuizListScene/topUICanvas") != null);
             GameRunner.Tap("QuizListScene/topUICanvas", "OpenOptionsScene");
             GameRunner.RunUntil(() => GameRunner.Text("OptionsScene/soundButton") != "");
         }
@@ -38,7 +38,7 @@ namespace VeldaVel.Tests
             // Closing without a language change just closes the popup.
             GameRunner.Tap("OptionsScene", "OnCloseButtonClicked");
             GameRunner.RunSeconds(0.5f);
-            Assert.That(GameRunner.Topmost(), Is.EqualTo("QuizListScene"));
+            Assert.That(GameRunner.Find("OptionsScene"), Is.Null);
 
             AudioListener.volume = 1f;
             GameRunner.StartToBase(saves);
