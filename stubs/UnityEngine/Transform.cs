@@ -1,5 +1,6 @@
 // Unity stand-in: Transform, the hierarchy and position of a GameObject. Find takes names and
-// "a/b" paths and also finds inactive children; on a placeholder a missing child is made blank.
+// "a/b" paths and also finds inactive children; on a placeholder a missing child is made blank,
+// but for the numbered slots the game creates itself.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -99,7 +100,9 @@ namespace UnityEngine
                     }
                 }
                 if (next == null) {
-                    if (!current.gameObject.isPlaceholder) {
+                    // A numbered name is a slot the game creates and fills itself (Postcard0,
+                    // InventionIngredientIcon1): the scene holds none, so it is not made blank.
+                    if (!current.gameObject.isPlaceholder || char.IsDigit(part[part.Length - 1])) {
                         return null;
                     }
                     next = Placeholders.MakeChild(current.gameObject, part).transform;
