@@ -78,6 +78,12 @@ namespace VeldaVel
 				}
 			}
 
+			// Fame at or past the top level's minimum is the top level.
+			if (currentFameLevel == null && recordKeys.Length > 0)
+			{
+				fameLevelRecords.GetRecordById(recordKeys[recordKeys.Length - 1]).MatchSome(fameLevel => { currentFameLevel = fameLevel; });
+			}
+
 			return currentFameLevel;
 		}
 	}

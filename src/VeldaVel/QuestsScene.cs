@@ -208,6 +208,10 @@ namespace VeldaVel
             for (int index = 0; index < normalQuestCount; ++index)
             {
                 var selectedQuest = GetRandomQuest(weightedQuests);
+                if (selectedQuest == null)
+                {
+                    break;
+                }
                 result.Add(selectedQuest.id);
 
                 // Also add in the ongoing quests and save it to disk
@@ -229,9 +233,7 @@ namespace VeldaVel
             // Try 999 times max in case of an infinite loop
             for (int index = 999; index > 0; --index)
             {
-                // The index runs from 0 to Length-3, so the last two quests are never chosen; with
-                // 2 or fewer quests it is 0 or negative.
-                var randomQuest = quests[(int)(UnityEngine.Random.value * (quests.Length - 2))]; // Get rid of the last two quests for better weighting just in case
+                var randomQuest = quests[UnityEngine.Random.Range(0, quests.Length)];
                 if (!questManager.IsAlreadyOngoing(randomQuest.id))
                 {
                     result = randomQuest;
