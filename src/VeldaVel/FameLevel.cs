@@ -79,7 +79,7 @@ namespace VeldaVel
 			}
 
 			// Fame at or past the top level's minimum is the top level.
-			if (currentFameLevel == null && recordKeys.Length > 0)
+			if (currentFameLevel == null)
 			{
 				fameLevelRecords.GetRecordById(recordKeys[recordKeys.Length - 1]).MatchSome(fameLevel => { currentFameLevel = fameLevel; });
 			}
