@@ -996,10 +996,15 @@ namespace VeldaVel
                 if (hasFinishedSet)
                 {
                     player.AddFinishedQuizSets(_currentQuizSet.id);
+                    uint totalFameReward = 0;
+                    foreach (FinishedQuizQuestion finishedQuizQuestion in player.finishedQuizQuestionMap[_currentQuizSet.id])
+                    {
+                        totalFameReward += finishedQuizQuestion.fameRewardsEarned;
+                    }
 
                     _promiseTimer.WaitFor(0.5f).Then(()=>
                     {
-                        OnFinishedQuizSet(player, (uint)fameReward);
+                        OnFinishedQuizSet(player, totalFameReward);
                     });
                 }
                 else
@@ -1137,7 +1142,7 @@ namespace VeldaVel
 
         /// <summary>
         /// Shows the set-complete notice, with a medal sprite when the reward earns one. The medal
-        /// is judged from the reward of the last solved question only. If the medal sprite fails to
+        /// is judged from the set's total reward. If the medal sprite fails to
         /// load, only an error is logged and no notice appears. The quiz-set quest is updated
         /// either way.
         /// </summary>

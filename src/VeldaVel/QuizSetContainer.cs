@@ -55,11 +55,6 @@ namespace VeldaVel
       };
 
       MiscUtils.AssertIfNullFields(this, inspectorAssignedFields);
-
-      // Setup can run before Start, so hiding the medal here could hide one whose fetch already
-      // finished.
-      medalImage.gameObject.SetActive(false);
-      doneLabel.gameObject.SetActive(false);
     }
 
   #endregion

@@ -49,10 +49,11 @@ namespace VeldaVel {
 
 			quizzesLoaded.Then(() => LocalizeQuizQuestions(quizQuestionIds, assetManager, languageToUse)
 			).Then(quizQuestions => SetupQuizAssets(quizQuestionIds, quizType, assetManager)
+			).Then(() => quizLoadPromise.Resolve()
 			).Catch((exception) => {
 				Debug.LogError("There was an error loading the quizzes: " + exception);
 				quizLoadPromise.Reject(exception);
-			}).Done(() => quizLoadPromise.Resolve());
+			});
 
 			return quizLoadPromise;
 		}

@@ -177,7 +177,7 @@ namespace VeldaVel
 				qType = QuizType.DISH;
 			}
 
-			SceneParameters sceneParameters = new SceneParameters(new { quizNumberId, qType, quizSet });
+			SceneParameters sceneParameters = new SceneParameters(new { quizNumberId, quizType = qType, quizSet });
 			Wellador.SceneManager.LoadScene("QuizScene", sceneParameters, CreateBundleLoadingParameter(bundlesToLoad), Wellador.LoadSceneType.LOAD);
 
 			// this is executed when the quizScene has been finished loading
