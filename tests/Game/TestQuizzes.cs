@@ -156,7 +156,7 @@ namespace VeldaVel.Tests
             GameRunner.RunUntil(() => Get<QuizScene>() != null && Get<QuizScene>().quizNumberIndicatorLabel.text != "");
 
             Assert.That(player.currentGemCount, Is.EqualTo(2));
-            Assert.That(Get<QuizScene>().ingrIcon1.gameObject.activeSelf, Is.True, "a dish quiz shows its ingredients");
+            Assert.That(Get<QuizScene>().photoContainer.sprite.name, Is.EqualTo("dish_raclette"), "a dish quiz");
             Assert.That(ToQuizList(saves).purchasedQuizSets, Does.Contain("003"));
             GameRunner.Tap(TILE + "3", "OnContainerClicked");
             GameRunner.RunUntil(() => GameRunner.Topmost() == "QuizScene");
