@@ -904,9 +904,9 @@ namespace VeldaVel
 
       var player = Game.GetComponent<Player>();
 
-      // If the base scene is still open, the bundle for its active theme is kept loaded so the
-      // room can still draw.
-      if (SceneManager.GetCurrentSceneName() == "BaseScene")
+      // If the base scene is still open or is being reloaded, the bundle for its active theme is
+      // kept loaded so the room can still draw.
+      if (_reloadBaseScene || SceneManager.GetCurrentSceneName() == "BaseScene")
       {
         bundleTypeList.Remove("base_" + player.currentActiveTheme + "_bundle");
       }

@@ -46,7 +46,6 @@ namespace TMPro
         public void ClearOptions()
         {
             options.Clear();
-            _value = 0;
         }
 
         public void AddOptions(List<string> options)
