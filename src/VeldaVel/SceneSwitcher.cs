@@ -78,7 +78,7 @@ namespace VeldaVel
 		public static void SwitchToChefPackingScene(UnityAction<PackedItem> tToCallOnChosenChef, PackedItem tSelectedChef=null) {
 			Game.instance.loadingOverlay.Show(true);
 			string[] bundlesToLoad = new string[] { BundleType.CHEF_ICONS_BUNDLE, "chef_poses_bundle" };
-			SceneParameters sceneParameters = new SceneParameters(new { tToCallOnChosenChef, tSelectedChef });
+			SceneParameters sceneParameters = new SceneParameters(new { toCallOnChosenChef = tToCallOnChosenChef, selectedChef = tSelectedChef });
 
 			Wellador.SceneManager.LoadScene("ChefPackingScene", sceneParameters, CreateBundleLoadingParameter(bundlesToLoad), Wellador.LoadSceneType.PUSH);
 		}
@@ -122,7 +122,7 @@ namespace VeldaVel
 
 		public static void SwitchToRecipesScene(bool tIsFromTravelModule, UnityAction<PackedItem[]> tToCallOnSceneClosed=null, PackedItem[] tSelectedRecipes=null) {
 			SceneParameters sceneParameters = null;
-			sceneParameters = new SceneParameters(new { tIsFromTravelModule, tToCallOnSceneClosed, tSelectedRecipes });
+			sceneParameters = new SceneParameters(new { isFromTravelModule = tIsFromTravelModule, toCallOnSceneClosed = tToCallOnSceneClosed, selectedRecipes = tSelectedRecipes });
 
 			Game.instance.loadingOverlay.Show(true);
 			Wellador.SceneManager.LoadScene("RecipesScene", sceneParameters, null, Wellador.LoadSceneType.PUSH);
