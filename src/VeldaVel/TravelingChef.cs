@@ -42,7 +42,7 @@ namespace VeldaVel {
 					break;
 				}
 				case 100 : {
-					time = Game.instance.globalConfig.gone50;
+					time = Game.instance.globalConfig.gone100;
 					break;
 				}
 			}
