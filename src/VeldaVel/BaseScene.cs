@@ -634,7 +634,7 @@ namespace VeldaVel
 
                     // The same postcard could have been sent more than once to the user. In this case, just ignore the
                     // duplicate postcard.
-                    if (!_arrivedPostcards.Contains(playerPostcard))
+                    if (!_arrivedPostcards.Exists(p => p.id == playerPostcard.id && p.sender == playerPostcard.sender))
                     {
                         _arrivedPostcards.Add(playerPostcard);
                     }
@@ -759,7 +759,7 @@ namespace VeldaVel
         /// </summary>
         public void OpenMailScene()
         {
-            if (_arrivedPostcards == null)
+            if (_arrivedPostcards == null || _arrivedPostcards.Count == 0)
             {
                 return;
             }
