@@ -159,8 +159,7 @@ namespace VeldaVel {
 		}
 
 		/// <summary>
-		/// Index wraps within the gold or normal list, chosen by the type last set, across all
-		/// received postcards, not only the current chef's.
+		/// Index wraps within the current chef's gold or normal list, chosen by the type last set.
 		/// </summary>
 		private void SwitchShownPostcard(int postcardIndex) {
 			var player = Game.GetComponent<Player>();
@@ -168,6 +167,9 @@ namespace VeldaVel {
 			var normalPostcards = new List<PlayerPostcard>();
 			var goldPostcards = new List<PlayerPostcard>();
 			foreach(PlayerPostcard playerPostcard in player.receivedPostcards) {
+				if(playerPostcard.sender != player.unlockedChefs[_chefIndex]) {
+					continue;
+				}
 				if(playerPostcard.isAspiration) {
 					goldPostcards.Add(playerPostcard);
 					continue;
@@ -305,7 +307,10 @@ namespace VeldaVel {
 					borderSprite = this._postcardSpriteDict["border_gold"];
 				}
 				postcardThumbnail.SetupSprites(postcardType, postcardSprite, borderSprite);
+				int shownIndex = postcard.isAspiration ? g : n;
 				postcardThumbnail.SetOnClickListener(delegate() {
+					this._shownPostcardType = postcardType;
+					this._shownPostcardIndex = shownIndex;
 					AudioSource audioSource = gameObject.GetComponent<AudioSource>();
 					var sfxManager = Game.GetComponent<SfxManager>();
 					audioSource.PlayOneShot(sfxManager.GetPreloadedSfx(SfxList.BUTTON_CHOOSE));
@@ -313,7 +318,7 @@ namespace VeldaVel {
 					SceneSwitcher.ShowPostcardScene(postcard, postcardSprite, borderSprite, chefId);
 				});
 				// Shown type and index end up as those of this chef's last postcard in the list,
-				// used as the start point for postcard swipes.
+				// until a thumbnail's click sets them to its own as the start point for swipes.
 				if(postcard.isAspiration) {
 					this._shownPostcardType = PostcardType.GOLD;
 					this._shownPostcardIndex = g;
