@@ -223,9 +223,7 @@ namespace VeldaVel
                         // if none is found.
                         for (int i = 999; i > 0; i--)
                         {   
-                            // Because of precedence this is (int)(value * Count - 1), which gives
-                            // -1 when value * Count < 1.
-                            var positionIndex = (int) (Random.value * characterPositions.Count - 1);
+                            var positionIndex = (int) (Random.value * characterPositions.Count);
                             var position = gameObject.GetComponent<BaseScene>().characterPositions[positionIndex];
                             if (position.assignedChef != null)
                             {
@@ -366,7 +364,7 @@ namespace VeldaVel
         public string ingredient3Id;
 
         /// <summary>
-        /// Picks up to three distinct valid ingredient numbers from 0 to 3, with up to 999 random
+        /// Picks up to three distinct valid ingredient numbers from 1 to 5, with up to 999 random
         /// tries. Recipes with fewer valid slots give fewer IDs, and the remaining fields stay
         /// null.
         /// </summary>
@@ -379,7 +377,7 @@ namespace VeldaVel
             //randomize the ingredient ids
             for (int i = 999; i > 0; i--)
             {   
-                var ingredientNumber = (int) (Random.value * 4);
+                var ingredientNumber = (int) (Random.value * 5) + 1;
                 //must not have dupes and the ingredientid must be valid
                 if (!ingredientNumbers.Contains(ingredientNumber) &&
                     recipe.GetIngredientIdByNumber(ingredientNumber) != null)

@@ -11,23 +11,22 @@ namespace VeldaVel
 
         private bool _isShown;
         private UnityAction<string> _toCallOnButtonClicked;
+        private List<string> _categories = new List<string>();
 
         /// <summary>
         /// With ensureUnique, repeated category names make only one button, kept at first
-        /// occurrence. Each call adds buttons without removing earlier ones.
+        /// occurrence, also across calls: a later call adds buttons only for new names.
         /// </summary>
         public void Setup(string[] categories, UnityAction<string> toCallOnButtonClicked, bool ensureUnique = true)
         {
-            var list = new List<string>();
-
             foreach (var str in categories)
             {
-                if (ensureUnique && list.Contains(str))
+                if (ensureUnique && _categories.Contains(str))
                 {
                     continue;
                 }
                 InstantiateButton(str);
-                list.Add(str);
+                _categories.Add(str);
             }
 
             // The callback is stored after the buttons are built; buttons call back through

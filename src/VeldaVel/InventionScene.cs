@@ -95,7 +95,8 @@ namespace VeldaVel
 
 			// Update icon to look deselected
 			InventoryIcon inventoryIcon = GetInventoryIconById (name);
-			inventoryIcon.Deselect ();
+			if (inventoryIcon != null)
+				inventoryIcon.Deselect ();
 
 			// Update ingredient to remove from array
 			int currentIndex = 0;
@@ -123,7 +124,8 @@ namespace VeldaVel
 			foreach (SelectedIngredient selectedIngredient in _selectedIngredients)
 			{
 				InventoryIcon inventoryIcon = GetInventoryIconById (selectedIngredient.inventoryIconData.name);
-				inventoryIcon.Deselect ();
+				if (inventoryIcon != null)
+					inventoryIcon.Deselect ();
 			}
 
 			_recipesToInvent.Clear ();
@@ -537,12 +539,11 @@ namespace VeldaVel
 
 				string[] bundlesToCheck = new string[] { "recipes_bundle" };
 
-				foreach (Recipe recipeToInvent in _recipesToInvent)
+				// Every pending recipe is passed to the quest handler inside each callback, so
+				// with several matches the handler runs once per recipe with the full list.
+				List<Recipe> inventedRecipes = new List<Recipe>(_recipesToInvent);
+				foreach (Recipe recipeToInvent in inventedRecipes)
 				{
-					// Every pending recipe is passed to the quest handler inside each callback, so
-					// with several matches the handler runs once per recipe with the full list.
-					List<Recipe> inventedRecipes = (List<Recipe>)_recipesToInvent;
-
 					// Fetch the cached sprites and show notification
 					assetManager.FetchAsset<Sprite>(bundlesToCheck, recipeToInvent.id)
 						.Then(asset => {
@@ -609,8 +610,8 @@ namespace VeldaVel
 					_promiseTimer.Cancel(_currentTimer);
 				}
 
-				_currentTimer = _promiseTimer.WaitFor (1f)
-					.Then (() => {
+				_currentTimer = _promiseTimer.WaitFor (1f);
+				_currentTimer.Then (() => {
 						xMark.gameObject.SetActive(false);
 					});
 			}

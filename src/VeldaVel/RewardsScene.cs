@@ -116,7 +116,7 @@ namespace VeldaVel
                 pToCallOnClosed = toCallOnClosed
             });
 
-            SceneManager.QueueScene("RewardsScene", rewardsSceneParameters);
+            SceneManager.QueueScene("RewardsScene", rewardsSceneParameters, null, LoadSceneType.PUSH);
 
         }
 
