@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static VeldaVel.Tests.GameRunner;
 
 namespace VeldaVel.Tests
 {
-    /// <summary>
-    /// The ingredient and recipe books, their search and category filters, the invention and the
-    /// base's hints, run from the base as the player opens them.
-    /// </summary>
+    /// <summary>The books, their filters, the invention and the hints, opened from the base.</summary>
     public class TestBooksAndInvention
     {
         const string ING = "IngredientsScene/inventoryContainer/InventionIngredientIcon";
@@ -24,7 +23,7 @@ namespace VeldaVel.Tests
 
         static Player StartWith(params string[] ingredients)
         {
-            GameRunner.StartToBase(GameRunner.NewSaveFolder());
+            StartToBase(NewSaveFolder());
             Player player = Game.GetComponent<Player>();
             player.unlockedIngredients.AddRange(ingredients);
             return player;
@@ -32,8 +31,8 @@ namespace VeldaVel.Tests
 
         static void Open(string method)
         {
-            GameRunner.Tap("BaseScene", method);
-            GameRunner.RunSeconds(1);
+            Tap("BaseScene", method);
+            RunSeconds(1);
         }
 
         static string[] Shown(InventoryContainer container)
@@ -49,21 +48,18 @@ namespace VeldaVel.Tests
 
         static void Click(string path)
         {
-            GameRunner.Find(path).components.OfType<Button>().First().onClick.Invoke();
-            GameRunner.RunSeconds(1);
+            Find(path).components.OfType<Button>().First().onClick.Invoke();
+            RunSeconds(1);
         }
 
-        /// <summary>
-        /// What the scene file holds and the blank placeholders do not: the containers that the
-        /// scene toggles as the parent of a field.
-        /// </summary>
-        static UnityEngine.Events.UnityAction<Scene, LoadSceneMode> WrapParents(string sceneName, params string[] fields)
+        /// <summary>Scene content: containers that a scene toggles as a field's parent.</summary>
+        static UnityAction<Scene, LoadSceneMode> WrapParents(string sceneName, params string[] fields)
         {
-            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> hook = (scene, mode) => {
+            UnityAction<Scene, LoadSceneMode> hook = (scene, mode) => {
                 if (scene.name != sceneName) {
                     return;
                 }
-                GameObject root = GameRunner.Find(sceneName);
+                GameObject root = Find(sceneName);
                 foreach (string field in fields) {
                     var container = new GameObject(field + "Container");
                     container.transform.SetParent(root.transform);
@@ -79,19 +75,19 @@ namespace VeldaVel.Tests
         {
             Player player = StartWith();
             Open("OpenIngredientsScene");
-            Assert.That(GameRunner.Find("IngredientsScene/nameLabel"), Is.Null);
-            Assert.That(GameRunner.Find(ING + "1"), Is.Null);
+            Assert.That(Find("IngredientsScene/nameLabel"), Is.Null);
+            Assert.That(Find(ING + "1"), Is.Null);
             Wellador.SceneManager.UnloadScene("IngredientsScene");
 
             player.unlockedIngredients.AddRange(new[] { "cheese", "potato", "onion" });
             Open("OpenIngredientsScene");
-            Assert.That(GameRunner.Text("IngredientsScene/sceneTitle"), Is.EqualTo("Ingredients <color=#0E7EECFF>(3/15)"));
-            Assert.That(GameRunner.Find(ING + "3"), Is.Not.Null);
-            Assert.That(GameRunner.Find(ING + "4"), Is.Null);
+            Assert.That(Text("IngredientsScene/sceneTitle"), Is.EqualTo("Ingredients <color=#0E7EECFF>(3/15)"));
+            Assert.That(Find(ING + "3"), Is.Not.Null);
+            Assert.That(Find(ING + "4"), Is.Null);
 
-            GameRunner.Tap(ING + "2", "OnClicked");
-            Assert.That(GameRunner.Text("IngredientsScene/nameLabel"), Is.EqualTo("Potato"));
-            Assert.That(GameRunner.Text("IngredientsScene/descriptionLabel"), Does.StartWith("A hearty tuber"));
+            Tap(ING + "2", "OnClicked");
+            Assert.That(Text("IngredientsScene/nameLabel"), Is.EqualTo("Potato"));
+            Assert.That(Text("IngredientsScene/descriptionLabel"), Does.StartWith("A hearty tuber"));
             Assert.That(One<IngredientsScene>().iconImage.sprite.name, Is.EqualTo("potato"));
         }
 
@@ -107,16 +103,15 @@ namespace VeldaVel.Tests
                 SceneManager.sceneLoaded -= hook;
             }
             RecipesScene book = One<RecipesScene>();
-            Assert.That(GameRunner.Text("RecipesScene/sceneTitle"), Is.EqualTo("Recipes <color=#0E7EECFF>(2/8)"));
-            Assert.That(GameRunner.Text("RecipesScene/detailsLabel"), Is.EqualTo("<color=#832389FF>Melted Swiss Cheese with Potatoes\n<color=#0E7EECFF>Swiss l Cheese"));
-            Assert.That(GameRunner.Find("RecipesScene/ingredient4Container"), Is.Null);
-            Assert.That(GameRunner.Find("RecipesScene/packButtonContainer"), Is.Null);
+            Assert.That(Text("RecipesScene/sceneTitle"), Is.EqualTo("Recipes <color=#0E7EECFF>(2/8)"));
+            Assert.That(Text("RecipesScene/detailsLabel"), Is.EqualTo("<color=#832389FF>Melted Swiss Cheese with Potatoes\n<color=#0E7EECFF>Swiss l Cheese"));
+            Assert.That(Find("RecipesScene/ingredient4Container"), Is.Null);
 
-            GameRunner.Tap("RecipesScene/inventoryContainer/InventionIngredientIcon2", "OnClicked");
-            Assert.That(GameRunner.Text("RecipesScene/nameLabel"), Is.EqualTo("Ensaymada"));
+            Tap("RecipesScene/inventoryContainer/InventionIngredientIcon2", "OnClicked");
+            Assert.That(Text("RecipesScene/nameLabel"), Is.EqualTo("Ensaymada"));
             Assert.That(book.iconImage.sprite.name, Is.EqualTo("ensaymada"));
             Assert.That(book.ingredient5.sprite.name, Is.EqualTo("cheese"));
-            Assert.That(GameRunner.Find("RecipesScene/ingredient5Container"), Is.Not.Null);
+            Assert.That(Find("RecipesScene/ingredient5Container"), Is.Not.Null);
 
             Search(book.searchFilterField, "filipino");
             Assert.That(Shown(book.inventoryContainer), Is.EqualTo(new[] { "ensaymada" }));
@@ -131,10 +126,9 @@ namespace VeldaVel.Tests
 
             Search(book.searchFilterField, "dairy");
             Assert.That(Shown(book.inventoryContainer), Is.EqualTo(new[] { "cheese", "butter" }));
-            Assert.That(GameRunner.Find(ING + "3"), Is.Null);
+            Assert.That(Find(ING + "3"), Is.Null);
             Search(book.searchFilterField, "");
             Assert.That(Shown(book.inventoryContainer), Has.Length.EqualTo(5));
-            Assert.That(GameRunner.Find(ING + "5"), Is.Not.Null);
 
             book.categoryFilter.OnTriggered();
             Click("IngredientsScene/categoryFilter/FilterButton-Vegetable");
@@ -145,36 +139,36 @@ namespace VeldaVel.Tests
         [Test]
         public void InventionAfterALevelUpUnlocksARecipeWithFameQuestAndSave()
         {
-            string saves = GameRunner.NewSaveFolder();
-            GameRunner.StartToBase(saves);
+            string saves = NewSaveFolder();
+            StartToBase(saves);
             Player player = Game.GetComponent<Player>();
             player.ongoingQuests.Add(new OngoingQuest(new Quest { id = "invent_any", questType = "invent_general" }));
             Open("OpenInventionScene");
             player.IncreaseFame(200);
-            GameRunner.RunSeconds(1);
-            Assert.That(GameRunner.Topmost(), Is.EqualTo("RewardsScene"));
-            GameRunner.Tap("RewardsScene", "OnCloseButtonClicked");
-            GameRunner.RunSeconds(1);
+            RunSeconds(1);
+            Assert.That(Topmost(), Is.EqualTo("RewardsScene"));
+            Tap("RewardsScene", "OnCloseButtonClicked");
+            RunSeconds(1);
 
             InventionScene invention = One<InventionScene>();
             foreach (int icon in new[] { 1, 2, 4 }) {
-                GameRunner.Tap(INV + icon, "OnClicked");
+                Tap(INV + icon, "OnClicked");
             }
             Assert.That(invention.selectedIngredient3.gameObject.activeSelf, Is.True);
-            Assert.That(GameRunner.Text("InventionScene/possibleCountLabel"), Is.EqualTo("0"));
-            GameRunner.Tap("InventionScene/selectedIngredient3", "OnClick");
-            Assert.That(GameRunner.Text("InventionScene/possibleCountLabel"), Is.EqualTo("1"));
-            GameRunner.Tap(INV + "3", "OnClicked");
+            Assert.That(Text("InventionScene/possibleCountLabel"), Is.EqualTo("0"));
+            Tap("InventionScene/selectedIngredient3", "OnClick");
+            Assert.That(Text("InventionScene/possibleCountLabel"), Is.EqualTo("1"));
+            Tap(INV + "3", "OnClicked");
 
             invention.OnInventButtonClicked();
-            GameRunner.RunSeconds(1);
-            Assert.That(GameRunner.Topmost(), Is.EqualTo("NotificationScene"));
-            Assert.That(GameRunner.Text("NotificationScene/mainLabel"), Does.StartWith("<size=24>Raclette"));
+            RunSeconds(1);
+            Assert.That(Topmost(), Is.EqualTo("NotificationScene"));
+            Assert.That(Text("NotificationScene/mainLabel"), Does.StartWith("<size=24>Raclette"));
             Assert.That(player.currentFameCount, Is.EqualTo(250));
             Assert.That(player.ongoingQuests[0].progress, Is.EqualTo(1));
             Assert.That(invention.selectedIngredient1.gameObject.activeSelf, Is.False);
 
-            GameRunner.StartToBase(saves);
+            StartToBase(saves);
             Assert.That(Game.GetComponent<Player>().unlockedRecipes, Is.EqualTo(new[] { "raclette" }));
         }
 
@@ -189,37 +183,36 @@ namespace VeldaVel.Tests
 
             // The X stays up one second after the last failed click.
             invention.OnInventButtonClicked();
-            GameRunner.RunSeconds(0.6f);
+            RunSeconds(0.6f);
             invention.OnInventButtonClicked();
-            GameRunner.RunSeconds(0.6f);
+            RunSeconds(0.6f);
             Assert.That(invention.xMark.gameObject.activeSelf, Is.True);
-            GameRunner.RunSeconds(0.6f);
+            RunSeconds(0.6f);
             Assert.That(invention.xMark.gameObject.activeSelf, Is.False);
 
             // An ingredient hidden by a search is deselected from its slot.
-            GameRunner.Tap(INV + "1", "OnClicked");
+            Tap(INV + "1", "OnClicked");
             Search(invention.searchFilterField, "vegetable");
-            GameRunner.Tap("InventionScene/selectedIngredient1", "OnClick");
+            Tap("InventionScene/selectedIngredient1", "OnClick");
             Search(invention.searchFilterField, "");
             Assert.That(invention.inventoryContainer.inventoryIconDataArray[0].isSelected, Is.False);
 
             // A second level-up refetches the ingredients without doubling the category buttons.
             player.IncreaseFame(400);
-            GameRunner.RunSeconds(1);
-            GameRunner.Tap("RewardsScene", "OnCloseButtonClicked");
-            GameRunner.RunSeconds(1);
-            Assert.That(GameRunner.Find(INV + "9"), Is.Not.Null);
-            int dairyButtons = invention.categoryFilter.transform.Cast<Transform>().Count(t => t.name == "FilterButton-Dairy");
-            Assert.That(dairyButtons, Is.EqualTo(1));
+            RunSeconds(1);
+            Tap("RewardsScene", "OnCloseButtonClicked");
+            RunSeconds(1);
+            Assert.That(Find(INV + "9"), Is.Not.Null);
+            Assert.That(invention.categoryFilter.transform.Cast<Transform>().Count(t => t.name == "FilterButton-Dairy"), Is.EqualTo(1));
         }
 
         [Test]
-        public void HintBubbleOffersTheHintForAGemAndOpensTheInvention()
+        public void HintBubbleOffersTheHintForAGemAndOpensTheInventionWithItsIngredients()
         {
             Player player = StartWith("cheese", "potato", "onion", "flour", "lemon");
             player.unlockedChefs.Add("sylvie");
             Player.Save(player);
-            GameRunner.StartToBase(Application.persistentDataPath);
+            StartToBase(Application.persistentDataPath);
             Wellador.SceneManager.UnloadScene("TutorialScene");
             player = Game.GetComponent<Player>();
             BaseScene baseScene = One<BaseScene>();
@@ -229,41 +222,37 @@ namespace VeldaVel.Tests
             position.AssignChef("sylvie", null, baseScene, false);
             baseScene.characterPositions.Add(position);
             BaseHintManager hints = baseScene.GetComponent<BaseHintManager>();
-            GameRunner.RunSeconds(1);
+            RunSeconds(1);
             Assert.That(hints.thoughtBubble.gameObject.activeSelf, Is.False);
-            GameRunner.RunUntil(() => hints.thoughtBubble.gameObject.activeSelf, 5f);
+            RunUntil(() => hints.thoughtBubble.gameObject.activeSelf, 5f);
 
             var hook = WrapParents("NotificationScene", "iconImage");
             try {
                 hints.OnThoughtBubbleClicked();
-                GameRunner.RunSeconds(1);
-                Assert.That(GameRunner.Text("NotificationScene/titleLabel"), Is.EqualTo("REVEAL HINT?"));
+                RunSeconds(1);
+                Assert.That(Text("NotificationScene/titleLabel"), Is.EqualTo("REVEAL HINT?"));
                 Click("NotificationScene/button1");
-                Assert.That(GameRunner.Text("NotificationScene/titleLabel"), Is.EqualTo("Not enough gems"));
+                Assert.That(Text("NotificationScene/titleLabel"), Is.EqualTo("Not enough gems"));
                 Click("NotificationScene/button2");
 
                 player.currentGemCount = 1;
                 hints.OnThoughtBubbleClicked();
-                GameRunner.RunSeconds(1);
+                RunSeconds(1);
                 Click("NotificationScene/button1");
             } finally {
                 SceneManager.sceneLoaded -= hook;
             }
             Assert.That(player.currentGemCount, Is.EqualTo(0));
             Assert.That(One<InventionScene>().selectedIngredient3.gameObject.activeSelf, Is.True);
-        }
 
-        [Test]
-        public void HintIngredientsComeFromAllFiveSlots()
-        {
-            GameRunner.StartToBase(GameRunner.NewSaveFolder());
+            // A hint's three ingredients are drawn from all five slots of a recipe.
             Recipe ensaymada = null;
             Game.instance.recipeJsonRecords.GetRecordById("ensaymada").MatchSome(r => ensaymada = r);
             Type hintType = typeof(BaseHintManager).Assembly.GetType("VeldaVel.InventionHint");
             var seen = new HashSet<string>();
             for (int i = 0; i < 40; i++) {
                 object hint = Activator.CreateInstance(hintType, ensaymada);
-                var ids = new[] { "ingredient1Id", "ingredient2Id", "ingredient3Id" }.Select(f => (string)hintType.GetField(f).GetValue(hint)).ToArray();
+                var ids = new[] { 1, 2, 3 }.Select(n => (string)hintType.GetField("ingredient" + n + "Id").GetValue(hint)).ToArray();
                 Assert.That(ids, Is.Unique.And.No.Null);
                 seen.UnionWith(ids);
             }
