@@ -213,6 +213,7 @@ namespace VeldaVel.Tests
             player.unlockedChefs.Add("sylvie");
             Player.Save(player);
             StartToBase(Application.persistentDataPath);
+            RunSeconds(1);
             Wellador.SceneManager.UnloadScene("TutorialScene");
             player = Game.GetComponent<Player>();
             BaseScene baseScene = One<BaseScene>();
