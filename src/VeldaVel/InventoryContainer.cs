@@ -24,7 +24,8 @@ namespace VeldaVel
         private bool _useFlagIcon;
 
         /// <summary>
-        /// Settings are kept and handed to each icon, created or reused, by UpdateContents.
+        /// Settings are kept and handed to each icon when UpdateContents first creates it; icons
+        /// already created keep their earlier settings.
         /// </summary>
         public void Setup(Tooltip tooltip, UnityAction<InventoryIconData> toCallOnIconSelected, UnityAction<InventoryIconData> toCallOnIconDeselected = null, bool useFlagIcon = false)
         {
@@ -72,13 +73,13 @@ namespace VeldaVel
                     _inventoryIcon.transform.SetParent(gameObject.transform);
                     _inventoryIcon.transform.localScale = new Vector3(1f, 1f, 1f);
                     _inventoryIcon.gameObject.name = idName;
+                    _inventoryIcon.Setup(_tooltip, _toCallOnIconSelected, _toCallOnIconDeselected, _useFlagIcon);
 
                 }
                 else
                 {
                     _inventoryIcon = _child.GetComponent<InventoryIcon>();
                 }
-                _inventoryIcon.Setup(_tooltip, _toCallOnIconSelected, _toCallOnIconDeselected, _useFlagIcon);
 
                 // Activated first so reused icons hidden by an earlier, shorter list come back;
                 // slots past the data are hidden again.

@@ -40,7 +40,7 @@ namespace VeldaVel
       string cardAssetName = "cardicon_" + fameLevel.fameGem;
 
       // Check that the fame level it'll change to is not the same as the one that's here right now
-      if(fameLevelIcon.sprite == null || fameLevelIcon.sprite.name != cardAssetName)
+      if(fameLevelIcon.sprite.name != cardAssetName)
       {
         assetManager.FetchAsset<Sprite>("common_bundle", cardAssetName, true, true)
           .Then(sprite => {

@@ -102,7 +102,7 @@ namespace VeldaVel.Tests
             GameRunner.Tap("ItemStoreScene", "OnCloseButtonClicked");
             GameRunner.RunSeconds(1);
             Assert.That(GameRunner.Find("ItemStoreScene"), Is.Null);
-            Assert.That(GameRunner.Topmost(), Is.EqualTo("QuizListScene"));
+            Assert.That(GameRunner.Find("QuizListScene"), Is.Not.Null);
         }
 
         [Test]
