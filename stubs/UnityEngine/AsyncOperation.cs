@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         Action<AsyncOperation> _completed;
 
-        public bool isDone { get; private set; }
+        internal bool isDone { get; private set; }
 
         public event Action<AsyncOperation> completed {
             add {

@@ -32,7 +32,6 @@ namespace UnityEngine
 
     public enum RuntimeInitializeLoadType
     {
-        AfterSceneLoad,
         BeforeSceneLoad
     }
 

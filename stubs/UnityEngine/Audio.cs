@@ -15,11 +15,6 @@ namespace UnityEngine
             isPlaying = clip != null;
         }
 
-        public void Stop()
-        {
-            isPlaying = false;
-        }
-
         public void PlayOneShot(AudioClip clip)
         {
             lastOneShot = clip;

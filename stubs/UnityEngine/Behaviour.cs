@@ -5,9 +5,5 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-
-        public bool isActiveAndEnabled {
-            get { return enabled && gameObject != null && gameObject.activeInHierarchy; }
-        }
     }
 }

@@ -14,16 +14,9 @@ namespace UnityEngine
 
         public Transform transform { get { return gameObject?.transform; } }
 
-        public string tag { get; set; } = "Untagged";
-
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
         }
 
         public Component GetComponent(string type)
@@ -44,11 +37,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             return gameObject.GetComponentsInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return gameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
         public void SendMessage(string methodName)

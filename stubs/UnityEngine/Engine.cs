@@ -39,7 +39,6 @@ namespace UnityEngine
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 .Select(m => (method: m, attribute: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
                 .Where(p => p.attribute != null)
-                .OrderBy(p => p.attribute.loadType == RuntimeInitializeLoadType.BeforeSceneLoad ? 0 : 1)
                 .ToList();
             foreach (var pair in methods) {
                 Guard(() => pair.method.Invoke(null, null));
@@ -283,11 +282,6 @@ namespace UnityEngine
                 .Where(a => !a.IsDynamic)
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
                 .FirstOrDefault(t => t.Name == sceneName && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
-        }
-
-        internal static bool IsLoaded(string sceneName)
-        {
-            return roots.Any(r => r.sceneName == sceneName && !r.destroyed);
         }
 
         #endregion

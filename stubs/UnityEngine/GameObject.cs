@@ -18,10 +18,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
@@ -51,10 +47,6 @@ namespace UnityEngine
             }
         }
 
-        public UnityEngine.SceneManagement.Scene scene {
-            get { return new UnityEngine.SceneManagement.Scene(transform.root.gameObject.sceneName); }
-        }
-
         public void SetActive(bool value)
         {
             if (activeSelfValue == value) {
@@ -68,12 +60,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type componentType)
-        {
-            return AddComponent(componentType, false);
+            return (T)AddComponent(typeof(T), false);
         }
 
         internal Component AddComponent(Type componentType, bool blank)

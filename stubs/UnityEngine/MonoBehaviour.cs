@@ -6,10 +6,5 @@ namespace UnityEngine
     {
         internal bool awoken;
         internal bool started;
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

@@ -67,11 +67,6 @@ namespace UnityEngine
             Engine.QueueDestroy(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.QueueDestroy(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject gameObject = target as GameObject ?? (target as Component)?.gameObject;
@@ -90,17 +85,12 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, null);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
         public static Object Instantiate(Object original)
         {
             return Instantiate(original, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (original == null) {
                 throw new ArgumentException("The Object you want to instantiate is null.");

@@ -49,17 +49,6 @@ namespace UnityEngine
 
         internal Transform parentInternal { get { return _parent; } }
 
-        public Transform root {
-            get { return _parent == null ? this : _parent.root; }
-        }
-
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform newParent)
         {
             SetParent(newParent, true);

@@ -17,8 +17,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name { get; }
-
-        public bool isLoaded { get { return Engine.IsLoaded(name); } }
     }
 
     public static class SceneManager
