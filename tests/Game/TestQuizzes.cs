@@ -4,49 +4,12 @@ using System.Linq;
 using NUnit.Framework;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace VeldaVel.Tests
 {
     public class TestQuizzes
     {
         const string TILE = "QuizListScene/scrollContentContainer/QuizSetContainer ";
-
-        [SetUp]
-        public void GiveFramesOnLoad()
-        {
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += GiveFrames;
-        }
-
-        [TearDown]
-        public void StopGivingFrames()
-        {
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= GiveFrames;
-        }
-
-        /// <summary>
-        /// The frames a scene file would hold around what the code hides by its parent: the notice's
-        /// icon, the quiz question and final answer labels.
-        /// </summary>
-        static void GiveFrames(Scene scene, LoadSceneMode mode)
-        {
-            NotificationScene notification = Get<NotificationScene>();
-            if (notification != null && scene.name == "NotificationScene") {
-                Frame(notification.iconImage);
-            }
-            QuizScene quiz = Get<QuizScene>();
-            if (quiz != null && scene.name == "QuizScene") {
-                Frame(quiz.questionLabel);
-                Frame(quiz.finalAnswerLabel);
-            }
-        }
-
-        static void Frame(Component component)
-        {
-            var frame = new GameObject(component.name + "Frame");
-            frame.transform.SetParent(component.transform.parent, false);
-            component.transform.SetParent(frame.transform, false);
-        }
 
         static T Get<T>() where T : Component
         {
