@@ -22,28 +22,14 @@ namespace VeldaVel.Tests
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= BuildScene;
         }
 
-        /// <summary>What the scene files hold beyond placeholders: empty icon and thumbnail containers
-        /// (a placeholder answers every Find), frames around ingredient images, a chef spot in the base.</summary>
+        /// <summary>What the base's scene file holds beyond placeholders: a chef spot.</summary>
         static void BuildScene(Scene scene, LoadSceneMode mode)
         {
             GameObject root = Engine.roots.Last(r => r.name == scene.name);
-            foreach (Component component in root.components) {
-                if (component is ChefPackingScene chefs) {
-                    chefs.inventoryContainer.gameObject.isPlaceholder = false;
-                } else if (component is RecipesScene recipes) {
-                    recipes.inventoryContainer.gameObject.isPlaceholder = false;
-                    foreach (Image image in new[] { recipes.ingredient1, recipes.ingredient2, recipes.ingredient3, recipes.ingredient4, recipes.ingredient5 }) {
-                        var frame = new GameObject("frame");
-                        frame.transform.SetParent(root.transform);
-                        image.transform.SetParent(frame.transform);
-                    }
-                } else if (component is AlbumScene album) {
-                    album.postcardsContainer.gameObject.isPlaceholder = false;
-                } else if (component is BaseScene) {
-                    var floor = new GameObject("floor");
-                    floor.transform.SetParent(root.transform.Find("DefaultObjectsContainer"));
-                    floor.AddComponent<BaseObject>().characterPositions = new[] { floor.AddComponent<CharacterPosition>() };
-                }
+            if (root.components.OfType<BaseScene>().Any()) {
+                var floor = new GameObject("floor");
+                floor.transform.SetParent(root.transform.Find("DefaultObjectsContainer"));
+                floor.AddComponent<BaseObject>().characterPositions = new[] { floor.AddComponent<CharacterPosition>() };
             }
         }
 
