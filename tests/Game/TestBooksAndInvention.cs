@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static VeldaVel.Tests.GameRunner;
 
@@ -52,24 +50,6 @@ namespace VeldaVel.Tests
             RunSeconds(1);
         }
 
-        /// <summary>Scene content: containers that a scene toggles as a field's parent.</summary>
-        static UnityAction<Scene, LoadSceneMode> WrapParents(string sceneName, params string[] fields)
-        {
-            UnityAction<Scene, LoadSceneMode> hook = (scene, mode) => {
-                if (scene.name != sceneName) {
-                    return;
-                }
-                GameObject root = Find(sceneName);
-                foreach (string field in fields) {
-                    var container = new GameObject(field + "Container");
-                    container.transform.SetParent(root.transform);
-                    root.transform.Find(field).SetParent(container.transform);
-                }
-            };
-            SceneManager.sceneLoaded += hook;
-            return hook;
-        }
-
         [Test]
         public void IngredientsBookShowsUnlockedCountIconsAndDetails()
         {
@@ -96,22 +76,17 @@ namespace VeldaVel.Tests
         {
             Player player = StartWith();
             player.unlockedRecipes.AddRange(new[] { "raclette", "ensaymada" });
-            var hook = WrapParents("RecipesScene", "ingredient4", "ingredient5", "packButton");
-            try {
-                Open("OpenRecipesScene");
-            } finally {
-                SceneManager.sceneLoaded -= hook;
-            }
+            Open("OpenRecipesScene");
             RecipesScene book = One<RecipesScene>();
             Assert.That(Text("RecipesScene/sceneTitle"), Is.EqualTo("Recipes <color=#0E7EECFF>(2/8)"));
             Assert.That(Text("RecipesScene/detailsLabel"), Is.EqualTo("<color=#832389FF>Melted Swiss Cheese with Potatoes\n<color=#0E7EECFF>Swiss l Cheese"));
-            Assert.That(Find("RecipesScene/ingredient4Container"), Is.Null);
+            Assert.That(Find("RecipesScene/ingredient4Frame"), Is.Null);
 
             Tap("RecipesScene/inventoryContainer/InventionIngredientIcon2", "OnClicked");
             Assert.That(Text("RecipesScene/nameLabel"), Is.EqualTo("Ensaymada"));
             Assert.That(book.iconImage.sprite.name, Is.EqualTo("ensaymada"));
             Assert.That(book.ingredient5.sprite.name, Is.EqualTo("cheese"));
-            Assert.That(Find("RecipesScene/ingredient5Container"), Is.Not.Null);
+            Assert.That(Find("RecipesScene/ingredient5Frame"), Is.Not.Null);
 
             Search(book.searchFilterField, "filipino");
             Assert.That(Shown(book.inventoryContainer), Is.EqualTo(new[] { "ensaymada" }));
@@ -227,22 +202,17 @@ namespace VeldaVel.Tests
             Assert.That(hints.thoughtBubble.gameObject.activeSelf, Is.False);
             RunUntil(() => hints.thoughtBubble.gameObject.activeSelf, 5f);
 
-            var hook = WrapParents("NotificationScene", "iconImage");
-            try {
-                hints.OnThoughtBubbleClicked();
-                RunSeconds(1);
-                Assert.That(Text("NotificationScene/titleLabel"), Is.EqualTo("REVEAL HINT?"));
-                Click("NotificationScene/button1");
-                Assert.That(Text("NotificationScene/titleLabel"), Is.EqualTo("Not enough gems"));
-                Click("NotificationScene/button2");
+            hints.OnThoughtBubbleClicked();
+            RunSeconds(1);
+            Assert.That(Text("NotificationScene/titleLabel"), Is.EqualTo("REVEAL HINT?"));
+            Click("NotificationScene/button1");
+            Assert.That(Text("NotificationScene/titleLabel"), Is.EqualTo("Not enough gems"));
+            Click("NotificationScene/button2");
 
-                player.currentGemCount = 1;
-                hints.OnThoughtBubbleClicked();
-                RunSeconds(1);
-                Click("NotificationScene/button1");
-            } finally {
-                SceneManager.sceneLoaded -= hook;
-            }
+            player.currentGemCount = 1;
+            hints.OnThoughtBubbleClicked();
+            RunSeconds(1);
+            Click("NotificationScene/button1");
             Assert.That(player.currentGemCount, Is.EqualTo(0));
             Assert.That(One<InventionScene>().selectedIngredient3.gameObject.activeSelf, Is.True);
 
