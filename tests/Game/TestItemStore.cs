@@ -3,39 +3,15 @@ using NUnit.Framework;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace VeldaVel.Tests
 {
     public class TestItemStore
     {
-        /// <summary>
-        /// The scene file holds the notification's icon inside a frame, which Start hides when there
-        /// is no icon; the stand-in's placeholder icon sits right under the scene root, so the test
-        /// builds that frame.
-        /// </summary>
-        static void FrameNotificationIcon(Scene scene, LoadSceneMode mode)
-        {
-            if (scene.name != "NotificationScene") {
-                return;
-            }
-            Image icon = Engine.roots.Last(r => r.name == "NotificationScene").GetComponent<NotificationScene>().iconImage;
-            var frame = new GameObject("iconFrame");
-            frame.transform.SetParent(icon.transform.parent);
-            icon.transform.SetParent(frame.transform);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= FrameNotificationIcon;
-        }
-
         static Player StartGame(string saves)
         {
             GameRunner.StartToBase(saves);
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += FrameNotificationIcon;
             return Game.GetComponent<Player>();
         }
 
