@@ -34,10 +34,9 @@ namespace VeldaVel.Tests
         [TearDown]
         public void Unhook() { UnityEngine.SceneManagement.SceneManager.sceneLoaded -= BuildDayButtons; }
 
-        /// <summary>The open notification; one without an icon hides the placeholder icon's parent, its root.</summary>
         static NotificationScene Notification()
         {
-            GameObject root = Engine.roots.LastOrDefault(r => r.name == "NotificationScene" && !r.destroyed);
+            GameObject root = Find("NotificationScene");
             return root == null ? null : root.GetComponent<NotificationScene>();
         }
 
