@@ -125,6 +125,14 @@ namespace VeldaVel
                     return Game.instance.LoadChefsRecord();
                 })
                 .Then(delegate (){
+                    // The quiz list, where the options are opened, has unloaded the base scene
+                    // bundle that the ingredient, recipe and postcard records are read from.
+                    if (!assetManager.HasLoadedAssetBundle(BundleType.BASE_SCENE_BUNDLE))
+                    {
+                        return assetManager.LoadAssetBundle(BundleType.BASE_SCENE_BUNDLE).Then(delegate (AssetBundle assetBundle){
+                            return Game.instance.LoadIngredientRecord();
+                        });
+                    }
                     return Game.instance.LoadIngredientRecord();
                 })
                 .Then(delegate (){

@@ -56,7 +56,14 @@ namespace VeldaVel.Tests
         public void ChoosingChineseReloadsTheRecordsAndTheBaseInChinese()
         {
             GameRunner.StartToBase(GameRunner.NewSaveFolder());
-            OpenOptionsFromTopBar();
+            // The end of the first tutorial opens the quiz list from the base, which unloads the
+            // base's bundles that the reload reads again.
+            GameRunner.RunUntil(() => GameRunner.Text("TutorialScene/messageLabel") != "");
+            GameRunner.Tap("TutorialScene", "OnClickDetected");
+            GameRunner.Tap("TutorialScene", "OnClickDetected");
+            GameRunner.RunUntil(() => GameRunner.Find("QuizListScene/topUICanvas") != null);
+            GameRunner.Tap("QuizListScene/topUICanvas", "OpenOptionsScene");
+            GameRunner.RunUntil(() => GameRunner.Find("OptionsScene/languageDropdown") != null);
             var dropdown = GameRunner.Find("OptionsScene/languageDropdown").GetComponent<TMP_Dropdown>();
             Assert.That(dropdown.options.Select(o => o.text), Is.EqualTo(new[] { "ENGLISH", "S. CHINESE" }));
 
@@ -69,7 +76,7 @@ namespace VeldaVel.Tests
             Assert.That(overlayLabel.text, Is.EqualTo("加载中……"));
             Assert.That(overlayLabel.font.name, Is.EqualTo("cjk_sdf"));
 
-            GameRunner.RunUntil(() => GameRunner.Text("TutorialScene/messageLabel").StartsWith("欢迎"));
+            GameRunner.RunUntil(() => GameRunner.Text("BaseScene/chefCountLabel") != "");
             Assert.That(Some(Game.instance.chefRecords.GetRecordById("sylvie")).name, Is.EqualTo("西尔维"));
 
             // The current language is listed first when the options open again.
