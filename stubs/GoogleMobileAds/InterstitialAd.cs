@@ -38,10 +38,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             _loaded = true;
-            if (OnAdLoaded != null)
-            {
-                OnAdLoaded(this, EventArgs.Empty);
-            }
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -56,20 +53,8 @@ namespace GoogleMobileAds.Api
             }
 
             _loaded = false;
-            AdEventQueue.Post(delegate
-            {
-                if (OnAdOpening != null)
-                {
-                    OnAdOpening(this, EventArgs.Empty);
-                }
-            });
-            AdEventQueue.Post(delegate
-            {
-                if (OnAdClosed != null)
-                {
-                    OnAdClosed(this, EventArgs.Empty);
-                }
-            });
+            AdEventQueue.Post(() => OnAdOpening?.Invoke(this, EventArgs.Empty));
+            AdEventQueue.Post(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
         }
     }
 }

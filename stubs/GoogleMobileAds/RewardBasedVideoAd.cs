@@ -55,10 +55,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             _loaded = true;
-            if (OnAdLoaded != null)
-            {
-                OnAdLoaded(this, EventArgs.Empty);
-            }
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -73,34 +70,10 @@ namespace GoogleMobileAds.Api
             }
 
             _loaded = false;
-            AdEventQueue.Post(delegate
-            {
-                if (OnAdOpening != null)
-                {
-                    OnAdOpening(this, EventArgs.Empty);
-                }
-            });
-            AdEventQueue.Post(delegate
-            {
-                if (OnAdStarted != null)
-                {
-                    OnAdStarted(this, EventArgs.Empty);
-                }
-            });
-            AdEventQueue.Post(delegate
-            {
-                if (OnAdRewarded != null)
-                {
-                    OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
-                }
-            });
-            AdEventQueue.Post(delegate
-            {
-                if (OnAdClosed != null)
-                {
-                    OnAdClosed(this, EventArgs.Empty);
-                }
-            });
+            AdEventQueue.Post(() => OnAdOpening?.Invoke(this, EventArgs.Empty));
+            AdEventQueue.Post(() => OnAdStarted?.Invoke(this, EventArgs.Empty));
+            AdEventQueue.Post(() => OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 }));
+            AdEventQueue.Post(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
         }
     }
 }
