@@ -271,6 +271,7 @@ namespace VeldaVel {
 				var blankSprite = this._postcardSpriteDict["blank"];
 				var borderGoldSprite = this._postcardSpriteDict["border_gold"];
 				goldPostcardThumbnail.SetupSprites(PostcardType.GOLD, blankSprite, borderGoldSprite);
+				goldPostcardThumbnail.GetComponent<Button>().onClick.RemoveAllListeners();
 			}
 
 			int n = 0;

@@ -236,6 +236,10 @@ namespace VeldaVel.Tests
             GameRunner.Tap("AlbumScene", "OnPreviousButtonClicked");
             GameRunner.Tap("AlbumScene", "OnPreviousButtonClicked");
             Assert.That(GameRunner.Text("AlbumScene/chefNameLabel"), Is.EqualTo("Kiki"));
+            // A gold slot reset to blank opens nothing, not the card of the chef shown before.
+            gold.GetComponent<Button>().onClick.Invoke();
+            GameRunner.RunSeconds(1);
+            Assert.That(GameRunner.Topmost(), Is.EqualTo("AlbumScene"));
             GameRunner.Tap("AlbumScene", "OnNextButtonClicked");
 
             normal.GetComponent<Button>().onClick.Invoke();
