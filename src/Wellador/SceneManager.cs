@@ -150,7 +150,7 @@ namespace Wellador
 
         static void ContinueLoadingScene(string sceneName, SceneParameters parameters, BundleLoadingParameters bundleLoadingParams, LoadSceneType loadSceneType) {
             // The load is asynchronous, so the scene is not ready yet when the code below runs.
-            UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName, ConvertLoadSceneType(loadSceneType));
+            AsyncOperation loadOperation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName, ConvertLoadSceneType(loadSceneType));
 
             if (parameters != null) {
                 // The handler removes itself only after its own scene arrives, so loads of other
@@ -165,10 +165,18 @@ namespace Wellador
                 };
                 UnityEngine.SceneManagement.SceneManager.sceneLoaded += eventHandler;
             } else {
-                if (onFinishedLoadingScene != null) {
-                    onFinishedLoadingScene();
-                }
-                HandleUnloadingOfAssets();
+                // Without parameters to hand over, the scene still needs its close callback once it
+                // has loaded, and only then are the events and unloads run.
+                loadOperation.completed += (operation) => {
+                    GameObject gameObject = GameObject.Find(sceneName);
+                    if (gameObject != null && gameObject.GetComponent(sceneName) is SceneComponent component) {
+                        component.SetToCallOnClosed(OnClosedScene);
+                    }
+                    if (onFinishedLoadingScene != null) {
+                        onFinishedLoadingScene();
+                    }
+                    HandleUnloadingOfAssets();
+                };
             }
         }
 

@@ -98,7 +98,10 @@ namespace VeldaVel.Tests
             Tap("TutorialScene", "OnClickDetected");
             Assert.That(Text("TutorialScene/messageLabel"), Does.StartWith("Great chefs"));
             Tap("TutorialScene", "OnClickDetected");
+            var assetManager = Game.GetComponent<AssetBundleManager>();
+            Assert.That(assetManager.HasLoadedAssetBundle(BundleType.BASE_SCENE_BUNDLE), Is.True, "kept until the quiz list has loaded");
             RunUntil(() => Text(TOP + "fameLevelLabel") == "1");
+            Assert.That(assetManager.HasLoadedAssetBundle(BundleType.BASE_SCENE_BUNDLE), Is.False);
             Assert.That(Player.finishedTutorials, Does.Contain(TutorialId.START));
 
             StartToBase(saves);
@@ -310,6 +313,14 @@ namespace VeldaVel.Tests
             second.button1.onClick.Invoke();
             RunSeconds(0.2f);
             Assert.That(Notification(), Is.Null);
+
+            // A scene queued without parameters lets the next queued scene in when it closes.
+            Wellador.SceneManager.QueueScene("QuizListScene", null, new BundleLoadingParameters(new[] { BundleType.QUIZ_LIST_BUNDLE, BundleType.INGREDIENTS_BUNDLE, BundleType.CHEF_ICONS_BUNDLE }, Game.GetComponent<AssetBundleManager>()), LoadSceneType.PUSH);
+            NotificationScene.LocalizeThenCreateAndShow(new[] { "UI_CONGRATULATIONS", "UI_DAILY_LOGIN_MESSAGE", "UI_OK" });
+            RunUntil(() => Text(TOP + "fameLevelLabel") != "");
+            Assert.That(Notification(), Is.Null);
+            Wellador.SceneManager.UnloadScene("QuizListScene");
+            RunUntil(() => Notification() != null);
         }
     }
 }
