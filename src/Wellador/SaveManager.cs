@@ -47,8 +47,9 @@ namespace Wellador {
 
 			var saveFile = GenerateSaveFile<O>(objectSave);
 			
-			SaveToFile(saveId, saveFile);
-			Debug.Log("Saved successful: " + saveId);
+			if (SaveToFile(saveId, saveFile)) {
+				Debug.Log("Saved successful: " + saveId);
+			}
 		}
 
 		public static Option<T> LoadClassObjectFromFile<T, O>(string saveId, T instance) {
@@ -63,7 +64,8 @@ namespace Wellador {
 				Debug.LogError("Could not get the fields to save for " + saveId);
 			});
 			
-			if (fieldsToCopy == null) {
+			// A missing or unreadable file gives a blank SaveFile, whose dateSaved is null.
+			if (fieldsToCopy == null || saveFile.dateSaved == null) {
 				return Option<T>.None();
 			}
 
@@ -71,6 +73,7 @@ namespace Wellador {
 				instance = tInstance;
 			}, () => {
 				Debug.LogError("Error in copying fields to instance");
+				instance = default(T);
 			});
 			
 			if (instance == null) {
@@ -176,22 +179,24 @@ namespace Wellador {
 			}
 		}
 		
-		public static void SaveToFile<T>(string saveId, SaveFile<T> saveFile) {
+		public static bool SaveToFile<T>(string saveId, SaveFile<T> saveFile) {
 			saveId = saveId.ToLower();
 			
 			Debug.Log("To save: " + saveId + "; " + saveFile.dateSaved + " at " + Application.persistentDataPath);
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
 			try {
 				//save to our current one first
-				FileStream fileStream = File.Create(Application.persistentDataPath + "/" + saveId + ".mck");
+				using FileStream fileStream = File.Create(Application.persistentDataPath + "/" + saveId + ".mck");
 
 				binaryFormatter.Serialize(fileStream, saveFile);
 				fileStream.Close();
 			}
 			catch (Exception e) {
 				Debug.LogError("Error " + e.ToString());
+				return false;
 			}
 			Debug.Log("Save success!");
+			return true;
 		}
 
 		public static SaveFile<T> LoadFromFile<T>(string saveId) {
@@ -201,7 +206,7 @@ namespace Wellador {
 			if (File.Exists(Application.persistentDataPath + "/" + saveId + ".mck")) {
 				try {
 					BinaryFormatter binaryFormatter = new BinaryFormatter();
-					FileStream fileStream = File.Open(Application.persistentDataPath + "/" + saveId + ".mck", FileMode.Open);
+					using FileStream fileStream = File.Open(Application.persistentDataPath + "/" + saveId + ".mck", FileMode.Open);
 
 					save = (SaveFile<T>)binaryFormatter.Deserialize(fileStream);
 					fileStream.Close();

@@ -34,6 +34,16 @@ public class TestSaveManager
 		Assert.That(SaveManager.HasExistingSave("test_class"), Is.True, "There should be an existing 'test_class' save.");
 		SaveManager.ClearSave("test_class");
 		Assert.That(SaveManager.HasExistingSave("test_class"), Is.False, "There should be no existing 'test_class' save.");
+		// With no save file the load fails and leaves the instance as it was.
+		TestClassSmall notLoaded = new TestClassSmall();
+		SaveManager.LoadClassObjectFromFile<TestClassSmall, TestSaveSmall>("test_class", notLoaded).MatchSome((loadedClass) => Assert.Fail("Nothing was saved."));
+		Assert.That(notLoaded.variable1, Is.EqualTo(111));
+		// A save that cannot be written is reported as failed.
+		string saveFolder = Application.persistentDataPath;
+		Application.persistentDataPath = System.IO.Path.Combine(saveFolder, "missing");
+		bool saved = SaveManager.SaveToFile("test_class", SaveManager.GenerateSaveFile(new TestSaveSmall()));
+		Application.persistentDataPath = saveFolder;
+		Assert.That(saved, Is.False);
 
 		TestClass testClass = new TestClass();
 		testClass.variable1 = 555;
@@ -61,6 +71,8 @@ public class TestSaveManager
 		Assert.That(testClass.variable4.subVariable1 == testClass3.variable4.subVariable1, Is.True);
 
 		Assert.That(String.Join(",", testClass.variable6.ToArray()) == String.Join(",", testClass3.variable6.ToArray()), Is.True);
+		// TestClassSmall has no variable2, so the copy stops part way and the load fails.
+		SaveManager.LoadClassObjectFromFile<TestClassSmall, TestSave>("TEST_CLASS", new TestClassSmall()).MatchSome((loadedClass) => Assert.Fail("Partly copied."));
 	}
 
 	[Test]
