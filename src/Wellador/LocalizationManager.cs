@@ -92,6 +92,8 @@ namespace Wellador {
 			jsonRecord.GetAllRecords().Match(records => {
 				LocalizeDataObjects(records.ToArray(), fieldIds, assetManager, this.currentLanguage).Then((localized) => {
 					promise.Resolve();
+				}).Catch((exception) => {
+					promise.Reject(exception);
 				});
 			}, () => {
 				promise.Reject(new Exception("Error in localizing."));

@@ -84,6 +84,11 @@ namespace VeldaVel.Tests
             GameRunner.RunUntil(() => GameRunner.Find("OptionsScene/languageDropdown") != null);
             dropdown = GameRunner.Find("OptionsScene/languageDropdown").GetComponent<TMP_Dropdown>();
             Assert.That(dropdown.options.Select(o => o.text), Is.EqualTo(new[] { "S. CHINESE", "ENGLISH" }));
+
+            // Records whose strings file cannot be fetched are not localized, and the caller hears so.
+            bool rejected = false;
+            localizationManager.LocalizeRecords(Game.instance.chefRecords, new[] { "name" }, new AssetBundleManager()).Catch(exception => rejected = true);
+            Assert.That(rejected, Is.True);
         }
 
         [Test]
