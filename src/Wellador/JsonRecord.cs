@@ -187,7 +187,7 @@ namespace Wellador
                         parsed = JSON.Parse(textAsset.text);
 
                         // The cache key is the file name alone; bundleName is not part of it.
-                        _cachedJsonAssets.Add(jsonFileName, parsed);
+                        _cachedJsonAssets[jsonFileName] = parsed;
 
                         string[] toLoad = GetToLoadIds(parsed);
                         if (toLoad.Length > 0) {
@@ -258,7 +258,7 @@ namespace Wellador
                     .Then((TextAsset textAsset) => {
                         parsed = JSON.Parse(textAsset.text);
 
-                        _cachedJsonAssets.Add(jsonFileName, parsed);
+                        _cachedJsonAssets[jsonFileName] = parsed;
                         
                         // Ids missing from the file are logged and skipped; the promise still
                         // resolves.
