@@ -188,7 +188,7 @@ namespace Wellador {
 					foreach (var assetName in allAssetNames) {
 						var assetNameSplit = assetName.Split('/');
 						var nameWithExt = assetNameSplit[assetNameSplit.Length - 1];
-						var nameWithoutExt = nameWithExt.Split('.')[0];
+						var nameWithoutExt = Path.GetFileNameWithoutExtension(nameWithExt);
 						//AND remove from cached as well if exists
 						var assetToUnloadFromCache = GetFromCache(assetBundle.name, nameWithoutExt);
 						if (assetToUnloadFromCache != null) {
@@ -249,7 +249,7 @@ namespace Wellador {
 			}
 
 			foreach (var asset in _cachedAssets) {
-				if (asset.assetBundle == bundleName && asset.assetId == assetId) {
+				if (asset.assetBundle == bundleName && string.Equals(asset.assetId, assetId, StringComparison.OrdinalIgnoreCase)) {
 					return asset;
 				}
 			}

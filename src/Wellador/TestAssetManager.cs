@@ -33,6 +33,16 @@ public class TestAssetManager
 
             assetManager.UnloadAssetBundle("wellador_test_bundle", true);
             Assert.That(assetManager.HasLoadedAssetBundle("wellador_test_bundle"), Is.False);
+
+            // An asset named with capitals leaves the cache with its bundle too.
+            return assetManager.LoadAssetBundle("chef_spine_bundle");
+        })
+        .Then((assetBundle) => assetManager.FetchAsset<Spine.Unity.SkeletonDataAsset>("chef_spine_bundle", "kiki_SkeletonData"))
+        .Then((skeletonData) => {
+            assetManager.UnloadAssetBundle("chef_spine_bundle", true);
+            return assetManager.LoadAssetBundle("chef_spine_bundle")
+            .Then((assetBundle) => assetManager.FetchAsset<Spine.Unity.SkeletonDataAsset>("chef_spine_bundle", "kiki_SkeletonData"))
+            .Then((reloaded) => Assert.That(reloaded, Is.Not.SameAs(skeletonData)));
         })
         .Catch((exception) => {
             Debug.LogError("There was an error! " + exception.ToString());
