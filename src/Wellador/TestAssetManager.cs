@@ -11,8 +11,8 @@ public class TestAssetManager
 {
 	[Test]
 	public void TestBundleLoading() {
-		// The assertions sit inside promise callbacks, so a failure there is only logged through
-		// Catch and may run after the test method has already returned.
+		// The assertions sit inside promise callbacks, so a failure there reaches Catch, which fails
+		// the test; the bundle requests finish at once, before the test method returns.
 		Debug.Log("TESTING");
         AssetBundleManager assetManager = new AssetBundleManager();
         
@@ -45,7 +45,7 @@ public class TestAssetManager
             .Then((reloaded) => Assert.That(reloaded, Is.Not.SameAs(skeletonData)));
         })
         .Catch((exception) => {
-            Debug.LogError("There was an error! " + exception.ToString());
+            Assert.Fail("There was an error! " + exception.ToString());
         });
 	}
 }

@@ -76,7 +76,7 @@ public class TestJsonUtils
             assetManager.UnloadAssetBundle("wellador_test_bundle", true);
         })
         .Catch((exception) => {
-            Debug.LogError("Error: " + exception);
+            Assert.Fail("Error: " + exception);
         });
 	}
 }
