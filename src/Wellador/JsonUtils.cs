@@ -59,12 +59,12 @@ namespace Wellador
         /// <param name="fieldIds"></param>
         public static T ReplaceWithLocalizedStrings<T>(T toReplace, string[] fieldIds, JSONNode localizedStrings, string[] languages)
         {
-            // Fields are applied in order. For reference types a failed field returns null, and
-            // the object keeps its earlier state.
+            // Fields are applied in order. A failed field returns default(T), and the object keeps
+            // its earlier state.
             foreach (string fieldId in fieldIds)
             {
                 T returned = ReplaceWithLocalizedString<T>(toReplace, fieldId, localizedStrings, languages);
-                if (returned != null) {
+                if (!Equals(returned, default(T))) {
                     toReplace = returned;
                 }
             }

@@ -73,6 +73,11 @@ public class TestJsonUtils
             _jsons[1] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(_jsons[1], fieldsToLocalize, localizationNode, "ZN");
             Assert.That(_jsons[1].message, Is.EqualTo("再见世界！"));
 
+            // A struct keeps its localized message when the next field, author, holds no key.
+            var jsonStruct = new JsonTestStruct { message = "HELLO_WORLD_MESSAGE" };
+            jsonStruct = JsonUtils.ReplaceWithLocalizedStrings<JsonTestStruct>(jsonStruct, new string[] { "message", "author" }, localizationNode, "EN");
+            Assert.That(jsonStruct.message, Is.EqualTo("Hello World!"));
+
             assetManager.UnloadAssetBundle("wellador_test_bundle", true);
         })
         .Catch((exception) => {
@@ -95,5 +100,13 @@ class JsonTestClass {
 	public void New() {
 		
 	}
+}
+
+/// <summary>
+/// A struct with two of JsonTestClass's fields, for localizing a value type.
+/// </summary>
+struct JsonTestStruct {
+	public string message;
+	public string author;
 }
 }
