@@ -30,7 +30,7 @@ namespace Wellador {
 				if (Input.GetTouch(i).phase == TouchPhase.Began) {
 					OnPressed(Input.GetTouch(i).position);
 				}
-				else if (Input.GetTouch(i).phase == TouchPhase.Ended) {
+				else if (Input.GetTouch(i).phase == TouchPhase.Ended && Array.TrueForAll(Input.touches, touch => touch.phase == TouchPhase.Ended)) {
 					OnReleased(Input.GetTouch(i).position);
 				}
 			}

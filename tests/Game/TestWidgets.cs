@@ -116,6 +116,18 @@ namespace VeldaVel.Tests
             Assert.That(releases, Is.EqualTo(1));
             Assert.That(input.distanceOfLastTouch, Is.EqualTo(5f).Within(1e-4));
             Assert.That(input.durationOfLastTouch, Is.EqualTo(32f / 30f).Within(1e-3));
+
+            // With two fingers down, lifting one is no release; lifting the other is.
+            var held = new UnityEngine.Touch { phase = TouchPhase.Stationary, position = new Vector2(0f, 0f) };
+            Touch(TouchPhase.Began, 0f, 0f);
+            Input.FeedTouches(held, new UnityEngine.Touch { phase = TouchPhase.Began, position = new Vector2(30f, 40f) });
+            Engine.RunFrame();
+            Input.FeedTouches(held, new UnityEngine.Touch { phase = TouchPhase.Ended, position = new Vector2(30f, 40f) });
+            Engine.RunFrame();
+            Assert.That(releases, Is.EqualTo(1));
+            Touch(TouchPhase.Ended, 3f, 4f);
+            Assert.That(releases, Is.EqualTo(2));
+            Assert.That(input.distanceOfLastTouch, Is.EqualTo(5f).Within(1e-4));
         }
 
         [Test]
