@@ -148,8 +148,8 @@ namespace VeldaVel
       };
 
       AssetBundleManager assetBundleManager = Game.GetComponent<AssetBundleManager>();
-      // If this fetch fails, only the error is logged: the loading overlay stays up and no
-      // category is shown.
+      // If this fetch fails, the error is logged and the loading overlay hidden; no category is
+      // shown.
       assetBundleManager.FetchAssets<Sprite>(bundleTypes, assetsToLoad.ToArray())
         .Then((Sprite[] sprites) =>
         {
@@ -173,6 +173,7 @@ namespace VeldaVel
         .Catch((Exception exception) =>
         {
           Debug.LogError(exception);
+          Game.instance.loadingOverlay.Hide();
         });
     }
 
@@ -407,7 +408,8 @@ namespace VeldaVel
         }
 
         dropdown.AddOptions(_dropdownContents);
-        // Setting value can fire onValueChanged, which calls ShowStoreCategory again.
+        // Setting value can fire onValueChanged; OnDropdownChanged ignores the index it already
+        // keeps, so the category is not rebuilt again.
         dropdown.value = _furnitureDropdownIndex;
       }
       else if (storeCategory == StoreCategory.GEMS)
@@ -431,9 +433,19 @@ namespace VeldaVel
       switch (_currentStoreCategory)
       {
         case StoreCategory.FURNITURE:
+          // Rebuilding the options and setting the kept index fires this again; the same index
+          // needs no second rebuild.
+          if (_furnitureDropdownIndex == dropdownIndex)
+          {
+            return;
+          }
           _furnitureDropdownIndex = dropdownIndex;
           break;
         case StoreCategory.SKINS:
+          if (_skinsDropdownIndex == dropdownIndex)
+          {
+            return;
+          }
           _skinsDropdownIndex = dropdownIndex;
           break;
       }
