@@ -235,7 +235,7 @@ namespace VeldaVel {
 					_quizQuestions.Add(quizQuestion.id, quizQuestion);
 				}
 				promise.Resolve();
-			});
+			}).Catch(exception => promise.Reject(exception));
 
 			return promise;
 		}
@@ -293,7 +293,7 @@ namespace VeldaVel {
 					);
 				}
 				promise.Resolve();
-			});
+			}).Catch(exception => promise.Reject(exception));
 
 			return promise;
 		}

@@ -251,20 +251,29 @@ namespace VeldaVel.Tests
         [Test]
         public void QuizLoadThatFailsIsRejectedOnce()
         {
-            ToQuizList(GameRunner.NewSaveFolder());
-            OpenSet(1);
+            string saves = GameRunner.NewSaveFolder();
+            ToQuizList(saves);
             var errors = new StringWriter();
             TextWriter standardError = System.Console.Error;
             System.Console.SetError(errors);
-            bool rejected = false;
-            try {
-                new Quizzes().LoadQuizzes(new[] { "001_01" }, Game.GetComponent<Wellador.AssetBundleManager>(), QuizType.DISH, "enUS")
-                    .Catch(exception => rejected = true);
+            System.Func<string[], QuizType, bool> rejected = (ids, quizType) => {
+                bool caught = false;
+                new Quizzes().LoadQuizzes(ids, Game.GetComponent<Wellador.AssetBundleManager>(), quizType, "enUS")
+                    .Catch(exception => caught = true);
                 GameRunner.RunSeconds(0.5f);
+                return caught;
+            };
+            try {
+                Assert.That(rejected(new[] { "001_01" }, QuizType.TRIVIA), Is.True, "quiz_scene_bundle is not loaded at the list");
+                QuizScene quiz = OpenSet(1);
+                Assert.That(rejected(new[] { "001_01" }, QuizType.DISH), Is.True, "dishes_bundle is not loaded for a trivia set");
+                Assert.That(rejected(new[] { "001_01", "001_11" }, QuizType.TRIVIA), Is.True, "001_11 is not in the records");
+                Choose(quiz, "Spatula");
+                ToQuizList(saves);
+                Assert.That(rejected(new[] { "001_01" }, QuizType.TRIVIA), Is.True, "the saved questions' records are not loaded at the list");
             } finally {
                 System.Console.SetError(standardError);
             }
-            Assert.That(rejected, Is.True, "dishes_bundle is not loaded for a trivia set");
             Assert.That(errors.ToString(), Does.Not.Contain("already rejected"));
         }
     }
