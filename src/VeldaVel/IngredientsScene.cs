@@ -167,6 +167,7 @@ namespace VeldaVel
 
 			}).Catch (exception => {
 				Debug.LogError("There was an error in IngredientScene start. " + exception);
+				Game.instance.loadingOverlay.Hide ();
 			});
 		}
 

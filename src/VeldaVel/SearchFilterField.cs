@@ -81,7 +81,7 @@ namespace VeldaVel
       // are trimmed off before matching.
       string submittedSearchString = _searchInputField.textComponent.text;
 
-      submittedSearchString = submittedSearchString.Trim(new char[] {'\u200B'});
+      submittedSearchString = submittedSearchString.Trim(new char[] {'\u200B'}).ToLower();
 
       Wellador.Debug.LogError("Submitted [" + submittedSearchString + "] With length: " + submittedSearchString.Length);
 

@@ -69,6 +69,11 @@ namespace VeldaVel.Tests
             Assert.That(Text("IngredientsScene/nameLabel"), Is.EqualTo("Potato"));
             Assert.That(Text("IngredientsScene/descriptionLabel"), Does.StartWith("A hearty tuber"));
             Assert.That(One<IngredientsScene>().iconImage.sprite.name, Is.EqualTo("potato"));
+
+            Wellador.SceneManager.UnloadScene("IngredientsScene");
+            Game.GetComponent<Wellador.AssetBundleManager>().UnloadAssetBundle("ingredients_bundle", true);
+            Open("OpenIngredientsScene");
+            Assert.That(Game.instance.loadingOverlay.gameObject.activeSelf, Is.False, "a failed sprite fetch hides the overlay");
         }
 
         [Test]
@@ -99,6 +104,8 @@ namespace VeldaVel.Tests
             Open("OpenIngredientsScene");
             IngredientsScene book = One<IngredientsScene>();
 
+            Search(book.searchFilterField, "Dairy");
+            Assert.That(Shown(book.inventoryContainer), Is.EqualTo(new[] { "cheese", "butter" }), "typed capitals");
             Search(book.searchFilterField, "dairy");
             Assert.That(Shown(book.inventoryContainer), Is.EqualTo(new[] { "cheese", "butter" }));
             Assert.That(Find(ING + "3"), Is.Null);
