@@ -38,13 +38,18 @@ namespace VeldaVel
         private const string idTestDevice = "YOUR_TEST_DEVICE_ID";
         
         /// <summary>
-        /// The ID fields default to the Android values and are never switched to the iOS constants
-        /// here, so iOS builds request Android units. Start only skips initialization when _appId
-        /// is null, which these defaults never are.
+        /// The ID fields hold the iOS values in iOS builds and the Android values otherwise. Start
+        /// only skips initialization when _appId is null, which these never are.
         /// </summary>
+#if UNITY_IOS
+        private string _appId  = idAppIos;
+        private string _rewardedAdUnitId  = idRewardedIos;
+        private string _interstitialAdUnitId = idInterstitialIos;
+#else
         private string _appId  = idAppAndroid;
         private string _rewardedAdUnitId  = idRewardedAndroid;
         private string _interstitialAdUnitId = idInterstitialAndroid;
+#endif
 
         private InterstitialAd _interstitial;
         private RewardBasedVideoAd _rewardBasedVideo;
@@ -146,7 +151,7 @@ namespace VeldaVel
             {
                 if (CanShowInterstitial(overrideTimer))
                 {
-                    ShowInterstitial();
+                    ShowInterstitial(overrideTimer);
                     // This unloads any notification scene that was already open, since the
                     // interstitial takes over the screen.
                     SceneManager.UnloadScene("NotificationScene");
@@ -233,9 +238,9 @@ namespace VeldaVel
             _toCallOnVideoLoaded = toCallOnLoaded;
         }
 
-        public void ShowInterstitial()
+        public void ShowInterstitial(bool overrideTimer = false)
         {
-            if (!CanShowInterstitial())
+            if (!CanShowInterstitial(overrideTimer))
             {
                 return;
             }
