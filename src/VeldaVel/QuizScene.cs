@@ -188,8 +188,8 @@ namespace VeldaVel
             addIngredientRewardIds(_currentQuizSet.ingredientUnlocked5);
 
             // The quiz display waits until all ten questions are loaded, because later steps index
-            // quizQuestions by these ids. Any failure in the chain ends in the Catch below, and
-            // the loading overlay then stays up.
+            // quizQuestions by these ids. Any failure in the chain ends in the Catch below, which
+            // hides the loading overlay.
             _quizzes.LoadQuizzes(quizIds, assetManager, _currentQuizType, localizationManager.currentLanguage)
             .Then(() =>
             {
@@ -235,6 +235,7 @@ namespace VeldaVel
             .Catch((Exception exception) =>
             {
                 Debug.LogError("Three was an error: " + exception);
+                Game.instance.loadingOverlay.Hide();
             });
         }
 
@@ -1143,8 +1144,8 @@ namespace VeldaVel
         /// <summary>
         /// Shows the set-complete notice, with a medal sprite when the reward earns one. The medal
         /// is judged from the set's total reward. If the medal sprite fails to
-        /// load, only an error is logged and no notice appears. The quiz-set quest is updated
-        /// either way.
+        /// load, the error is logged and the notice appears without it. The quiz-set quest is
+        /// updated either way.
         /// </summary>
         private void OnFinishedQuizSet(Player player, uint fameReward)
         {
@@ -1199,6 +1200,7 @@ namespace VeldaVel
                 .Catch(exception =>
                 {
                     Debug.LogError("Could not get the medal sprite: " + exception);
+                    continueToQuizCompleteScene(null, medalEarned);
                 });
             }
             else

@@ -76,7 +76,7 @@ namespace VeldaVel
       medalImage.gameObject.SetActive(false);
 
       // The fame icon's position is recorded once, on the first Setup. Completed tiles move it
-      // onto the gem icon's spot, and this is the only place the starting position is kept.
+      // onto the gem icon's spot, and other tiles put it back at this starting position.
       if(_originalFameIconPos == null)
       {
         _originalFameIconPos = fameCountImageGO.transform.localPosition;
@@ -133,6 +133,7 @@ namespace VeldaVel
       {
         gemCountImageGO.SetActive(false);
         gemCountLabel.gameObject.SetActive(false);
+        fameCountImageGO.transform.localPosition = _originalFameIconPos.Value;
 
         // The cost appears in the fame slot only while the set is still locked. A gemUnlock of 0
         // or an already purchased set shows nothing.

@@ -385,6 +385,7 @@ namespace VeldaVel
                 }).Catch((exception) =>
                 {
                     Debug.LogError("There was an error in RecipeScene start. " + exception);
+                    Game.instance.loadingOverlay.Hide();
                 });
         }
 
@@ -401,6 +402,11 @@ namespace VeldaVel
                 descriptionLabel.gameObject.SetActive(false);
                 iconImage.gameObject.SetActive(false);
                 detailsLabel.gameObject.SetActive(false);
+                ingredient1.transform.parent.gameObject.SetActive(false);
+                ingredient2.transform.parent.gameObject.SetActive(false);
+                ingredient3.transform.parent.gameObject.SetActive(false);
+                ingredient4.transform.parent.gameObject.SetActive(false);
+                ingredient5.transform.parent.gameObject.SetActive(false);
             }
             else
             {

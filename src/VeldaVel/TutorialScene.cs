@@ -86,6 +86,7 @@ namespace VeldaVel
 			}).Catch((exception) =>
             {
                 Debug.LogError("" + exception);
+                Game.instance.loadingOverlay.Hide();
             });
 		}
 
