@@ -1,5 +1,6 @@
 // TextMesh Pro stand-in: a dropdown with its options; setting value to another option notifies
-// onValueChanged, as in TextMesh Pro.
+// onValueChanged, and clearing the options sets the value back to 0 without notifying, as in
+// TextMesh Pro.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -46,6 +47,7 @@ namespace TMPro
         public void ClearOptions()
         {
             options.Clear();
+            _value = 0;
         }
 
         public void AddOptions(List<string> options)
