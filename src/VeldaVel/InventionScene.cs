@@ -539,8 +539,8 @@ namespace VeldaVel
 
 				string[] bundlesToCheck = new string[] { "recipes_bundle" };
 
-				// Every pending recipe is passed to the quest handler inside each callback, so
-				// with several matches the handler runs once per recipe with the full list.
+				// Each callback passes only its own recipe to the quest handler, so with several
+				// matches every recipe counts once.
 				List<Recipe> inventedRecipes = new List<Recipe>(_recipesToInvent);
 				foreach (Recipe recipeToInvent in inventedRecipes)
 				{
@@ -561,7 +561,7 @@ namespace VeldaVel
 							notifString += "\n\n" + rewardsString;
 
 							// Handle the quests here
-							questManager.HandleInventQuest(inventedRecipes.ToArray());
+							questManager.HandleInventQuest(new Recipe[] { recipeToInvent });
 
 							SfxManager sfxManager = Game.GetComponent<SfxManager> ();
 							AudioClip sfx = sfxManager.GetPreloadedSfx (SfxList.UPGRADE);
