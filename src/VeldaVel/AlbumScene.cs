@@ -75,15 +75,15 @@ namespace VeldaVel {
 			}).Then(sprites => {
 				this._postcardSpriteDict = MiscUtils.CreateSpriteDictionary<Sprite>(sprites);;
 
-				// A chef id that is not unlocked gives -1; the guard below lets only indexes under
-				// the count through, so details are not drawn.
+				// A chef id that is not unlocked gives -1, which the guard below keeps out, so
+				// details are not drawn.
 				if(this._chefToShow != null) {
 				 	this._chefIndex = GetIndexByChefId(this._chefToShow);
 				}
 				Debug.Log("Chef index is " + this._chefIndex);
 
 				// With no unlocked chefs, index 0 fails this check and nothing is shown.
-				if(_chefIndex < player.unlockedChefs.Count) {
+				if(_chefIndex >= 0 && _chefIndex < player.unlockedChefs.Count) {
 					string currentChefId = player.unlockedChefs[_chefIndex];
 					UpdateDetailsSection(currentChefId);
 					UpdatePostcardsSection(currentChefId);
@@ -93,6 +93,7 @@ namespace VeldaVel {
 				HandleTutorials();
 			}).Catch(exception => {
 				Debug.LogError(exception.ToString());
+				Game.instance.loadingOverlay.Hide();
 			});
 		}
 
@@ -123,6 +124,9 @@ namespace VeldaVel {
 
 		public void OnPreviousButtonClicked() {
 			Player player = Game.GetComponent<Player>();
+			if(player.unlockedChefs.Count == 0) {
+				return;
+			}
 
 			// While a postcard is open, swipes step through postcards instead of chefs.
 			if(SceneManager.GetTopmostScene(true) != "PostcardScene") {
@@ -142,6 +146,9 @@ namespace VeldaVel {
 
 		public void OnNextButtonClicked() {
 			Player player = Game.GetComponent<Player>();
+			if(player.unlockedChefs.Count == 0) {
+				return;
+			}
 
 			if(SceneManager.GetTopmostScene(true) != "PostcardScene") {
 				_chefIndex++;

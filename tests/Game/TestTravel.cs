@@ -216,8 +216,8 @@ namespace VeldaVel.Tests
         public void AlbumShowsEachChefWrapsAroundAndOpensTheirPostcards()
         {
             Player player = StartWith("sylvie", "astrid", "kiki");
-            foreach (string id in new[] { "belgium_bruges", "general_airport", "italy_venice", "france_paris" }) {
-                player.receivedPostcards.Add(new PlayerPostcard(Card(id), id == "france_paris" ? "astrid" : "sylvie", DateTime.Now));
+            foreach (string id in new[] { "belgium_bruges", "general_airport", "italy_venice", "france_paris", "greece_athens" }) {
+                player.receivedPostcards.Add(new PlayerPostcard(Card(id), id == "france_paris" ? "astrid" : id == "greece_athens" ? "kiki" : "sylvie", DateTime.Now));
             }
             GameRunner.Tap("BaseScene", "OpenAlbumScene");
             GameRunner.RunSeconds(1);
@@ -245,10 +245,21 @@ namespace VeldaVel.Tests
             normal.GetComponent<Button>().onClick.Invoke();
             GameRunner.RunSeconds(1);
             Assert.That(GameRunner.Text("PostcardScene/postcardNameLabel"), Is.EqualTo("Airport Lounge"));
-            // With the postcard open, next steps to the chef's next postcard.
+            // With the postcard open, next steps to the chef's next postcard and wraps within that chef's.
             GameRunner.Tap("AlbumScene", "OnNextButtonClicked");
             GameRunner.RunSeconds(1);
             Assert.That(GameRunner.Text("PostcardScene/postcardNameLabel"), Is.EqualTo("Gondolas of Venice"));
+            GameRunner.Tap("AlbumScene", "OnNextButtonClicked");
+            GameRunner.RunSeconds(1);
+            Assert.That(GameRunner.Text("PostcardScene/postcardNameLabel"), Is.EqualTo("Airport Lounge"));
+
+            // A chef id that is not among the unlocked chefs draws no details; the loading ends and the tutorial starts.
+            Close("PostcardScene");
+            Close("AlbumScene");
+            player.finishedTutorials.Remove(TutorialId.ALBUM_FIRST_TIME);
+            SceneSwitcher.SwitchToAlbumScene("pierre");
+            GameRunner.RunSeconds(1);
+            Assert.That(GameRunner.Topmost() + " " + Game.instance.loadingOverlay.gameObject.activeSelf, Is.EqualTo("TutorialScene False"));
         }
 
         [Test]
