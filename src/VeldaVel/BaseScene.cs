@@ -291,6 +291,7 @@ namespace VeldaVel
             }).Catch(exception =>
             {
                 Debug.LogError("Cannot load. " + exception);
+                Game.instance.loadingOverlay.Hide();
             });
         }
 
@@ -584,8 +585,7 @@ namespace VeldaVel
         }
 
         /// <summary>
-        /// The break means at most one arrived chef is removed per load. The others are cleared on
-        /// later visits to the base.
+        /// Removes every chef whose trip has ended from the traveling chefs.
         /// </summary>
         private void ClearArrivedChefs()
         {
@@ -596,7 +596,6 @@ namespace VeldaVel
                 if (chef.GetArrivalRemainingTime() <= 0)
                 {
                     clearedChefs.Add(chef);
-                    break;
                 }
             }
 

@@ -150,19 +150,20 @@ namespace VeldaVel.Tests
         }
 
         [Test]
-        public void AnEndedTripDeliversItsPostcardAndBringsTheChefBack()
+        public void EndedTripsDeliverTheirPostcardsAndBringTheChefsBack()
         {
-            Player player = StartWith("sylvie", "astrid");
+            Player player = StartWith("sylvie", "astrid", "kiki");
             TravelManager.StartTravel(new TravelingChef("astrid", Card("general_airport")));
+            TravelManager.StartTravel(new TravelingChef("kiki", Card("belgium_bruges")));
             EnterBase();
             Assert.That(Scene<BaseScene>().mailboxIcon.isFull, Is.False);
 
-            while (player.travelingChefs[0].GetArrivalRemainingTime() > 0) {
+            while (player.travelingChefs.Any(t => t.GetArrivalRemainingTime() > 0)) {
                 GameRunner.Tap("Game", "ReduceTime");
             }
             EnterBase();
 
-            Assert.That(player.receivedPostcards.Select(p => p.id + " from " + p.sender), Is.EqualTo(new[] { "general_airport from astrid" }));
+            Assert.That(player.receivedPostcards.Select(p => p.id + " from " + p.sender), Is.EqualTo(new[] { "general_airport from astrid", "belgium_bruges from kiki" }));
             Assert.That(player.travelingChefs, Is.Empty);
             Assert.That(Scene<BaseScene>().mailboxIcon.isFull, Is.True);
         }
