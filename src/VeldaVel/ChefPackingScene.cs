@@ -103,16 +103,17 @@ namespace VeldaVel
                 _posesSprites = sprites;
 
                 // If the chef chosen earlier is no longer among the available chefs or has no
-                // portrait, selectedChefIconData stays null and this line throws.
-                if (_selectedChefOnStart != null)
+                // portrait, selectedChefIconData stays null and the first chef is shown instead.
+                if (selectedChefIconData != null)
                 {
                     _selectedChef = selectedChefIconData.inventoryIconParent;
                     UpdateDetailsSection(_selectedChefOnStart.id);
                 }
                 else
                 {
-                    // With no earlier choice, the first chef's details are shown but that chef is
-                    // not selected. Choose then does nothing until the player taps a chef.
+                    // With no earlier choice listed, the first chef's details are shown but that
+                    // chef is not selected. Until the player taps a chef, Choose hands back the
+                    // earlier choice, if any.
                     if (inventoryIconDataList.Count > 0)
                     {
                         var inventoryIcon = inventoryIconDataList[0];

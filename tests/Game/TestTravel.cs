@@ -96,7 +96,7 @@ namespace VeldaVel.Tests
         [Test]
         public void PackingPicksAChefAndUpToThreeRecipesAndClearEmptiesBoth()
         {
-            StartWith("sylvie", "astrid");
+            Player player = StartWith("sylvie", "astrid");
             GameRunner.Tap("BaseScene", "OpenPackingScene");
             GameRunner.RunSeconds(1);
             PackingScene packing = Scene<PackingScene>();
@@ -109,6 +109,15 @@ namespace VeldaVel.Tests
             GameRunner.Tap("ChefPackingScene", "OnChooseButtonClicked");
             GameRunner.RunSeconds(1);
             Assert.That(packing.chefButton.itemImage.sprite.name, Is.EqualTo("chef_astrid_portrait"));
+
+            // The chef picked before is no longer available: the first chef is shown and the loading ends.
+            player.travelingChefs.Add(new TravelingChef("astrid", Card("general_airport")));
+            GameRunner.Tap("PackingScene", "OnChefButtonClicked");
+            GameRunner.RunSeconds(1);
+            Assert.That(GameRunner.Text("ChefPackingScene/chefNameLabel") + " " + Game.instance.loadingOverlay.gameObject.activeSelf, Is.EqualTo("Sylvie False"));
+            GameRunner.Tap("ChefPackingScene", "CloseScene");
+            GameRunner.RunSeconds(1);
+            player.travelingChefs.Clear();
 
             GameRunner.Tap("PackingScene", "OnRecipeButtonsClicked");
             GameRunner.RunSeconds(1);
