@@ -527,7 +527,8 @@ namespace VeldaVel
         */
         private void HandleLevelingUp(uint previousFamePoints, uint currentFamePoints)
         {
-            if (onLeveledUp == null)
+            // Loading the player sets the fame count before the fame levels are loaded.
+            if (Game.instance.fameLevelRecords == null)
             {
                 return;
             }
@@ -543,7 +544,10 @@ namespace VeldaVel
             {
                 _currentFameLevel = (uint) currentLevelId;
 
-                onLeveledUp(_currentFameLevel);
+                if (onLeveledUp != null)
+                {
+                    onLeveledUp(_currentFameLevel);
+                }
             }
         }
     }
