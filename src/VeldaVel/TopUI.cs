@@ -73,7 +73,7 @@ namespace VeldaVel
       fameCountLabel.text = player.currentFameCount.ToString();
       gemCountLabel.text = player.currentGemCount.ToString();
 
-      // The handlers are never unsubscribed, so the player keeps references to this bar.
+      // The handlers are unsubscribed in OnDestroy, as the player outlives this bar.
       player.currentFameCountChanged += OnFameCountChanged;
       player.currentGemCountChanged += OnGemCountChanged;
       player.onLeveledUp += UpdateFameLevel;
@@ -89,6 +89,17 @@ namespace VeldaVel
     private void OnGemCountChanged(uint amount)
     {
       gemCountLabel.text = amount.ToString();
+    }
+
+    private void OnDestroy()
+    {
+      Player player = Game.GetComponent<Player>();
+      if (player != null)
+      {
+        player.currentFameCountChanged -= OnFameCountChanged;
+        player.currentGemCountChanged -= OnGemCountChanged;
+        player.onLeveledUp -= UpdateFameLevel;
+      }
     }
 
   #endregion

@@ -268,6 +268,13 @@ namespace VeldaVel.Tests
             RunUntil(() => Text(TOP + "fameCountLabel") == "200");
             Assert.That(Text(TOP + "fameLevelLabel"), Is.EqualTo("2"));
             Assert.That(Find(TOP + "fameLevelIcon").GetComponent<Image>().sprite.name, Is.EqualTo("cardicon_topaz"));
+
+            // Back at the base, the player keeps no handler of the closed list's top bar.
+            Tap("QuizListScene/topUICanvas", "ReturnToBase");
+            RunUntil(() => Find("QuizListScene") == null);
+            var handlers = new[] { "currentFameCountChanged", "currentGemCountChanged", "onLeveledUp" }
+                .Select(e => (Delegate)typeof(VeldaVel.Player).GetField(e, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Player));
+            Assert.That(handlers.Where(h => h != null).SelectMany(h => h.GetInvocationList()).Select(h => h.Target).OfType<TopUI>(), Is.Empty);
         }
 
         [Test]
