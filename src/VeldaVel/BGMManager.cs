@@ -13,8 +13,8 @@ using Random = UnityEngine.Random;
 namespace VeldaVel
 {
     /// <summary>
-    /// Plays a shuffled playlist of playlistLength distinct tracks from bgmList. It starts the next
-    /// track whenever the current one ends, wrapping around to the start.
+    /// Plays a shuffled playlist of up to playlistLength distinct tracks from bgmList. It starts
+    /// the next track whenever the current one ends, wrapping around to the start.
     /// </summary>
     public class BGMManager : MonoBehaviour
     {
@@ -118,18 +118,18 @@ namespace VeldaVel
         private void SetupPlaylist()
         {
             playlist = new List<string>();
-            // This draws tracks until playlistLength distinct names are picked. It never ends if
-            // bgmList has fewer distinct names than playlistLength.
+            // This draws tracks until playlistLength distinct names are picked, or every distinct
+            // name if bgmList has fewer.
             while (true)
             {
-                var musicIndex = (int) (Random.value * bgmList.Length);
+                var musicIndex = Random.Range(0, bgmList.Length);
                 var musicName = bgmList[musicIndex];
                 if (!playlist.Contains(musicName))
                 {
                     playlist.Add(musicName);
                 }
 
-                if (playlist.Count >= playlistLength)
+                if (playlist.Count >= playlistLength || playlist.Count >= bgmList.Distinct().Count())
                 {
                     break;
                 }
