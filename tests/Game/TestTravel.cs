@@ -96,7 +96,7 @@ namespace VeldaVel.Tests
         [Test]
         public void PackingPicksAChefAndUpToThreeRecipesAndClearEmptiesBoth()
         {
-            StartWith("sylvie", "astrid");
+            Player player = StartWith("sylvie", "astrid");
             GameRunner.Tap("BaseScene", "OpenPackingScene");
             GameRunner.RunSeconds(1);
             PackingScene packing = Scene<PackingScene>();
@@ -109,6 +109,15 @@ namespace VeldaVel.Tests
             GameRunner.Tap("ChefPackingScene", "OnChooseButtonClicked");
             GameRunner.RunSeconds(1);
             Assert.That(packing.chefButton.itemImage.sprite.name, Is.EqualTo("chef_astrid_portrait"));
+
+            // The chef picked before is no longer available: the first chef is shown and the loading ends.
+            player.travelingChefs.Add(new TravelingChef("astrid", Card("general_airport")));
+            GameRunner.Tap("PackingScene", "OnChefButtonClicked");
+            GameRunner.RunSeconds(1);
+            Assert.That(GameRunner.Text("ChefPackingScene/chefNameLabel") + " " + Game.instance.loadingOverlay.gameObject.activeSelf, Is.EqualTo("Sylvie False"));
+            GameRunner.Tap("ChefPackingScene", "CloseScene");
+            GameRunner.RunSeconds(1);
+            player.travelingChefs.Clear();
 
             GameRunner.Tap("PackingScene", "OnRecipeButtonsClicked");
             GameRunner.RunSeconds(1);
@@ -150,19 +159,20 @@ namespace VeldaVel.Tests
         }
 
         [Test]
-        public void AnEndedTripDeliversItsPostcardAndBringsTheChefBack()
+        public void EndedTripsDeliverTheirPostcardsAndBringTheChefsBack()
         {
-            Player player = StartWith("sylvie", "astrid");
+            Player player = StartWith("sylvie", "astrid", "kiki");
             TravelManager.StartTravel(new TravelingChef("astrid", Card("general_airport")));
+            TravelManager.StartTravel(new TravelingChef("kiki", Card("belgium_bruges")));
             EnterBase();
             Assert.That(Scene<BaseScene>().mailboxIcon.isFull, Is.False);
 
-            while (player.travelingChefs[0].GetArrivalRemainingTime() > 0) {
+            while (player.travelingChefs.Any(t => t.GetArrivalRemainingTime() > 0)) {
                 GameRunner.Tap("Game", "ReduceTime");
             }
             EnterBase();
 
-            Assert.That(player.receivedPostcards.Select(p => p.id + " from " + p.sender), Is.EqualTo(new[] { "general_airport from astrid" }));
+            Assert.That(player.receivedPostcards.Select(p => p.id + " from " + p.sender), Is.EqualTo(new[] { "general_airport from astrid", "belgium_bruges from kiki" }));
             Assert.That(player.travelingChefs, Is.Empty);
             Assert.That(Scene<BaseScene>().mailboxIcon.isFull, Is.True);
         }
@@ -216,8 +226,8 @@ namespace VeldaVel.Tests
         public void AlbumShowsEachChefWrapsAroundAndOpensTheirPostcards()
         {
             Player player = StartWith("sylvie", "astrid", "kiki");
-            foreach (string id in new[] { "belgium_bruges", "general_airport", "italy_venice", "france_paris" }) {
-                player.receivedPostcards.Add(new PlayerPostcard(Card(id), id == "france_paris" ? "astrid" : "sylvie", DateTime.Now));
+            foreach (string id in new[] { "belgium_bruges", "general_airport", "italy_venice", "france_paris", "greece_athens" }) {
+                player.receivedPostcards.Add(new PlayerPostcard(Card(id), id == "france_paris" ? "astrid" : id == "greece_athens" ? "kiki" : "sylvie", DateTime.Now));
             }
             GameRunner.Tap("BaseScene", "OpenAlbumScene");
             GameRunner.RunSeconds(1);
@@ -245,10 +255,21 @@ namespace VeldaVel.Tests
             normal.GetComponent<Button>().onClick.Invoke();
             GameRunner.RunSeconds(1);
             Assert.That(GameRunner.Text("PostcardScene/postcardNameLabel"), Is.EqualTo("Airport Lounge"));
-            // With the postcard open, next steps to the chef's next postcard.
+            // With the postcard open, next steps to the chef's next postcard and wraps within that chef's.
             GameRunner.Tap("AlbumScene", "OnNextButtonClicked");
             GameRunner.RunSeconds(1);
             Assert.That(GameRunner.Text("PostcardScene/postcardNameLabel"), Is.EqualTo("Gondolas of Venice"));
+            GameRunner.Tap("AlbumScene", "OnNextButtonClicked");
+            GameRunner.RunSeconds(1);
+            Assert.That(GameRunner.Text("PostcardScene/postcardNameLabel"), Is.EqualTo("Airport Lounge"));
+
+            // A chef id that is not among the unlocked chefs draws no details; the loading ends and the tutorial starts.
+            Close("PostcardScene");
+            Close("AlbumScene");
+            player.finishedTutorials.Remove(TutorialId.ALBUM_FIRST_TIME);
+            SceneSwitcher.SwitchToAlbumScene("pierre");
+            GameRunner.RunSeconds(1);
+            Assert.That(GameRunner.Topmost() + " " + Game.instance.loadingOverlay.gameObject.activeSelf, Is.EqualTo("TutorialScene False"));
         }
 
         [Test]
