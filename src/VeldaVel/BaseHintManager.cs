@@ -223,7 +223,7 @@ namespace VeldaVel
                         // if none is found.
                         for (int i = 999; i > 0; i--)
                         {   
-                            var positionIndex = (int) (Random.value * characterPositions.Count);
+                            var positionIndex = Random.Range(0, characterPositions.Count);
                             var position = gameObject.GetComponent<BaseScene>().characterPositions[positionIndex];
                             if (position.assignedChef != null)
                             {

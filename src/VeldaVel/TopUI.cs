@@ -25,8 +25,8 @@ namespace VeldaVel
   #region Public Functions
 
     /// <summary>
-    /// The argument is passed as a fame amount to GetFameLevel. Start passes currentFameLevel and
-    /// onLeveledUp passes its own value.
+    /// The argument is a fame level number, looked up with GetFameLevel. Start passes
+    /// currentFameLevel and onLeveledUp passes the new level.
     /// </summary>
     public void UpdateFameLevel(uint amount)
     {
