@@ -18,11 +18,11 @@ namespace Lean.Touch
         /// </summary>
         protected override void LateUpdate()
         {
-            var remainder = base.transform.localPosition;
+            var oldPosition = transform.localPosition;
 
             base.LateUpdate();
 
-            remainingDelta += base.transform.localPosition - remainder;
+            remainingDelta += transform.localPosition - oldPosition;
 
             // Dampen remainingDelta
             var factor = LeanTouch.GetDampenFactor(Dampening, Time.deltaTime);
@@ -31,10 +31,10 @@ namespace Lean.Touch
             var newRemainingDelta = Vector3.Lerp(remainingDelta, Vector3.zero, factor);
 
             // Shift this transform by the change in delta
-            var position = remainder + remainingDelta - newRemainingDelta;
+            var position = oldPosition + remainingDelta - newRemainingDelta;
 
             // Local height is forced to zero whatever the base movement did.
-            base.transform.localPosition = new Vector3(position.x, 0f, position.z);
+            transform.localPosition = new Vector3(position.x, 0f, position.z);
 
             // Update remainingDelta with the dampened value
             remainingDelta = newRemainingDelta;
