@@ -99,50 +99,47 @@ namespace Wellador {
 			return Option<string[]>.Some(retValue.ToArray());
 		}
 
-		public static Option<K> CopyFields<L, K>(L objectA, K objectB, string[] fieldsToCopy) {
-			var index = 0;
-			foreach (var field in fieldsToCopy) {
+		public static Option<K> CopyFields<L, K>(L source, K target, string[] fieldsToCopy) {
+			foreach (var fieldName in fieldsToCopy) {
 				object value = null;
-				Type type = objectA.GetType();
-				FieldInfo fieldInfo = type.GetField(field);
-				if (fieldInfo != null) {
-					value = (object)fieldInfo.GetValue(objectA);
+				Type sourceType = source.GetType();
+				FieldInfo sourceField = sourceType.GetField(fieldName);
+				if (sourceField != null) {
+					value = sourceField.GetValue(source);
 				}
 				else {
-					PropertyInfo propertyInfo = type.GetProperty(field);
-					if (propertyInfo != null) {
-						value = (object)propertyInfo.GetValue(objectA, null);
+					PropertyInfo sourceProperty = sourceType.GetProperty(fieldName);
+					if (sourceProperty != null) {
+						value = sourceProperty.GetValue(source, null);
 					}
 					else {
-						Debug.LogWarning("Cannot get the field value for " + field);
+						Debug.LogWarning("Cannot get the field value for " + fieldName);
 						return Option<K>.None();
 					}
 				}
 
-				Type type2 = objectB.GetType();
-				FieldInfo fieldInfo2 = type2.GetField(field);
-				if (fieldInfo2 != null) {
-					object obj = objectB;
-					fieldInfo2.SetValue(obj, value);
-					objectB = (K)obj;
+				Type targetType = target.GetType();
+				FieldInfo targetField = targetType.GetField(fieldName);
+				if (targetField != null) {
+					object boxedTarget = target;
+					targetField.SetValue(boxedTarget, value);
+					target = (K)boxedTarget;
 				}
 				else {
-					PropertyInfo propertyInfo2 = type2.GetProperty(field);
-					if (propertyInfo2 != null) {
-						object obj2 = objectB;
-						propertyInfo2.SetValue(obj2, value, null);
-						objectB = (K)obj2;
+					PropertyInfo targetProperty = targetType.GetProperty(fieldName);
+					if (targetProperty != null) {
+						object boxedTarget = target;
+						targetProperty.SetValue(boxedTarget, value, null);
+						target = (K)boxedTarget;
 					}
 					else {
-						Debug.LogWarning("Could not copy to " + field);
+						Debug.LogWarning("Could not copy to " + fieldName);
 						return Option<K>.None();
 					}
 				}
-
-				index += 1;
 			}
 
-			return Option<K>.Some(objectB);
+			return Option<K>.Some(target);
 		}
 		
 		public static void ClearSave(string saveId) {
