@@ -45,7 +45,7 @@ namespace Wellador {
 				return promise;
 			}
 
-			var assetBundleToLoadFrom = (string)null;
+			string assetBundleToLoadFrom = null;
 			foreach (var assetBundleName in assetBundleNames) {
 				//do we even have it in the cache to reuse it?
 				var cachedAsset = GetFromCache(assetBundleName, assetName);
@@ -249,7 +249,7 @@ namespace Wellador {
 			}
 
 			foreach (var asset in _cachedAssets) {
-				if (asset.assetBundle == bundleName && string.Equals(asset.assetId, assetId, StringComparison.OrdinalIgnoreCase)) {
+				if (asset.assetBundleName == bundleName && string.Equals(asset.assetId, assetId, StringComparison.OrdinalIgnoreCase)) {
 					return asset;
 				}
 			}

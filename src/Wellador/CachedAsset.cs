@@ -10,7 +10,7 @@ namespace Wellador
         /// <summary>
         /// The name of the asset bundle.
         /// </summary>
-        public string assetBundle;
+        public string assetBundleName;
 
         /// <summary>
         /// The id of the currently cached asset.
@@ -25,11 +25,11 @@ namespace Wellador
         /// <summary>
         /// Init a new CachedAsset.
         /// </summary>
-        /// <param name="assetBundle"></param>
+        /// <param name="assetBundleName"></param>
         /// <param name="cachedObject"></param>
-        public CachedAsset(string assetBundle, Object cachedObject)
+        public CachedAsset(string assetBundleName, Object cachedObject)
         {
-            this.assetBundle    = assetBundle;
+            this.assetBundleName = assetBundleName;
             this.cachedObject   = cachedObject;
             // cachedObject must not be null. Its name becomes the id and is fixed here, even if
             // the object is renamed later.

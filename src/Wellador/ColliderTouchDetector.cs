@@ -51,11 +51,11 @@ namespace Wellador
             Ray ray               = camera.ScreenPointToRay(Input.touches[0].position);
 
             if (Physics.Raycast(ray, out hit)) {
-                Transform hitedObject = hit.transform;
-                Debug.Log("Has hit!" + hitedObject.gameObject.name);
+                Transform hitTransform = hit.transform;
+                Debug.Log("Has hit!" + hitTransform.gameObject.name);
 
                 if (onPressedCollider != null) {
-                    onPressedCollider(hitedObject);
+                    onPressedCollider(hitTransform);
                 }
             }
         }
@@ -69,13 +69,13 @@ namespace Wellador
             Ray ray               = camera.ScreenPointToRay(Input.touches[0].position);
 
             if (Physics.Raycast(ray, out hit)) {
-                Transform hitedObject = hit.transform;
-                Debug.Log("Has hit!" + hitedObject.gameObject.name);
+                Transform hitTransform = hit.transform;
+                Debug.Log("Has hit!" + hitTransform.gameObject.name);
 
                 // Listeners are raised only when the release ray hits a collider. The null check
                 // skips the call when nobody is subscribed.
                 if (onReleasedCollider != null) {
-                    onReleasedCollider(hitedObject);
+                    onReleasedCollider(hitTransform);
                 }
 
                 Debug.Log("Duration of last touch: " + _inputManager.durationOfLastTouch);

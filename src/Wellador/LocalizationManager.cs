@@ -134,8 +134,8 @@ namespace Wellador {
 			SetupFontToUse(currentLanguage);
 		}
 
-		public void SetupFontToUse(string currentLanguage) {
-			fontToUse = (string)_languageJsonNode[currentLanguage]["font"];
+		public void SetupFontToUse(string language) {
+			fontToUse = _languageJsonNode[language]["font"];
 		}
 		
 		public string SubstituteVariables(string str, LocalizationVariables variables) {

@@ -15,7 +15,7 @@ public class TestJsonUtils
 		// order.
 		JSONNode localizationNode = null;
 
-		JsonTestClass[] _jsons = new JsonTestClass[2];
+		JsonTestClass[] jsons = new JsonTestClass[2];
 
         AssetBundleManager assetManager = new AssetBundleManager();
         
@@ -45,33 +45,33 @@ public class TestJsonUtils
             Assert.That(toTestAgainst.id, Is.EqualTo(dataNodeKey));
             Assert.That(toTestAgainst.author, Is.EqualTo("alex"));
             Assert.That(toTestAgainst.awesomenessLevel, Is.EqualTo(999));
-            _jsons[0] = toTestAgainst;
+            jsons[0] = toTestAgainst;
 
             dataNodeKey = "node_2";
             toTestAgainst = JsonUtils.SerializeJson<JsonTestClass>(jsonNode["data"][dataNodeKey], dataNodeKey);
             Assert.That(toTestAgainst.message, Is.EqualTo("BYE_WORLD_MESSAGE"));
-            _jsons[1] = toTestAgainst;
+            jsons[1] = toTestAgainst;
 
-            Debug.Log("###1 " + _jsons[1].message);
+            Debug.Log("###1 " + jsons[1].message);
             string[] fieldsToLocalize = new string[] { "message" };
             // An unknown language code leaves the field holding its localization key unchanged.
-            _jsons[0] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(_jsons[0], fieldsToLocalize, localizationNode, "WRONG_LANGUAGE");
-            Assert.That(_jsons[0].message, Is.EqualTo("HELLO_WORLD_MESSAGE"));
-            Debug.Log("###2 " + _jsons[1].message);
+            jsons[0] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(jsons[0], fieldsToLocalize, localizationNode, "WRONG_LANGUAGE");
+            Assert.That(jsons[0].message, Is.EqualTo("HELLO_WORLD_MESSAGE"));
+            Debug.Log("###2 " + jsons[1].message);
             // The field holds the localization key, which is swapped for the EN text.
-            _jsons[0] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(_jsons[0], fieldsToLocalize, localizationNode, "EN");
-            Assert.That(_jsons[0].message, Is.EqualTo("Hello World!"));
-            Debug.Log("###3 " + _jsons[1].message);
+            jsons[0] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(jsons[0], fieldsToLocalize, localizationNode, "EN");
+            Assert.That(jsons[0].message, Is.EqualTo("Hello World!"));
+            Debug.Log("###3 " + jsons[1].message);
 
             // The field is reset to its key because the previous replace overwrote it with EN
             // text, and a ZN lookup needs the key.
-            _jsons[0].message = "HELLO_WORLD_MESSAGE";
-            _jsons[0] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(_jsons[0], fieldsToLocalize, localizationNode, "ZN");
-            Assert.That(_jsons[0].message, Is.EqualTo("你好，世界！"));
+            jsons[0].message = "HELLO_WORLD_MESSAGE";
+            jsons[0] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(jsons[0], fieldsToLocalize, localizationNode, "ZN");
+            Assert.That(jsons[0].message, Is.EqualTo("你好，世界！"));
 
-            Debug.Log("### " + _jsons[1].message);
-            _jsons[1] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(_jsons[1], fieldsToLocalize, localizationNode, "ZN");
-            Assert.That(_jsons[1].message, Is.EqualTo("再见世界！"));
+            Debug.Log("### " + jsons[1].message);
+            jsons[1] = JsonUtils.ReplaceWithLocalizedStrings<JsonTestClass>(jsons[1], fieldsToLocalize, localizationNode, "ZN");
+            Assert.That(jsons[1].message, Is.EqualTo("再见世界！"));
 
             // A struct keeps its localized message when the next field, author, holds no key.
             var jsonStruct = new JsonTestStruct { message = "HELLO_WORLD_MESSAGE" };
