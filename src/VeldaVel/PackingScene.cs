@@ -144,20 +144,20 @@ namespace VeldaVel
             }
 
             // If the user did not select a recipe, we pass in a null
-            string[] recipeNames = null;
+            string[] recipeIds = null;
             // An empty selection is sent as null, just like no selection.
             if (_selectedRecipes != null && _selectedRecipes.Length > 0)
             {
-                recipeNames = new string[_selectedRecipes.Length];
+                recipeIds = new string[_selectedRecipes.Length];
 
                 for (int i = 0; i < _selectedRecipes.Length; ++i)
                 {
-                    recipeNames[i] = _selectedRecipes[i].id;
+                    recipeIds[i] = _selectedRecipes[i].id;
                 }
             }
 
             Postcard selectedPostcard = null;
-            GeneratedPostcard[] generatedPostcards = TravelManager.GeneratePostcards(_selectedChef.id, recipeNames);
+            GeneratedPostcard[] generatedPostcards = TravelManager.GeneratePostcards(_selectedChef.id, recipeIds);
             foreach (GeneratedPostcard generatedPostcard in generatedPostcards)
             {
                 // Random.value is 0 to 1, so roll is 0 to 100 and matches successChance as a

@@ -72,9 +72,9 @@ namespace VeldaVel
             if (recipeRecords != null && recipeRecords.Length > 0)
             {
                 // Add throws on a duplicate recipe id, so recipeRecords must hold each id once.
-                foreach (Recipe recordRecord in recipeRecords)
+                foreach (Recipe recipeRecord in recipeRecords)
                 {
-                    recipeRecordsMap.Add(recordRecord.id, recordRecord);
+                    recipeRecordsMap.Add(recipeRecord.id, recipeRecord);
                 }
 
                 foreach (string recipeId in recipeIds)
@@ -150,11 +150,11 @@ namespace VeldaVel
 
                         if (postcardRecord.recipeGeo != string.Empty)
                         {
-                            string[] recipeGeoRecords = MiscUtils.ConvertStringToStringArray(postcardRecord.recipeGeo);
+                            string[] recipeGeos = MiscUtils.ConvertStringToStringArray(postcardRecord.recipeGeo);
 
-                            foreach (string recipeGeoRecord in recipeGeoRecords)
+                            foreach (string recipeGeo in recipeGeos)
                             {
-                                if (recipeRecord.geography == recipeGeoRecord && postcardRecord.recipeGeoChance > 0)
+                                if (recipeRecord.geography == recipeGeo && postcardRecord.recipeGeoChance > 0)
                                 {
                                     int points = postcardRecord.recipeGeoChance;
                                     Debug.Log("Added points from recipe geo hit: " + points + ". Thanks to " + recipeRecord.id);

@@ -18,8 +18,8 @@ namespace VeldaVel {
 			this.chefId = chefId;
 			this.postcardId = postcard.id;
 
-			float minimumPostcardTime = 3f;
-			float minimumArriveTime = 2f;
+			float minimumTravelTime = 3f;
+			float minimumPostcardTime = 2f;
 			float time = 0;
 
 			// A fame value outside 5, 10, 20, 50 and 100 leaves time at 0, so the minimum times
@@ -52,27 +52,27 @@ namespace VeldaVel {
 			travelTime = UnityEngine.Random.Range(time * 0.5f, time * 1.5f);
 
 			// Postcard time falls in the second half of the trip, e.g. travel 40 gives 20 to 40.
-			float tempTime = (travelTime / 2f) + (travelTime / 2f) * UnityEngine.Random.value;
+			float postcardTime = (travelTime / 2f) + (travelTime / 2f) * UnityEngine.Random.value;
 			if(Game.GetComponent<DebugConfig>().speedUpTime) {
 				travelTime /= 120f;
-				tempTime /= 120f;
+				postcardTime /= 120f;
 			}
 
 			// Clamps are applied after any speed-up, so sped-up trips still last at least 3
 			// minutes with a postcard at 2 or later.
-			if(travelTime < minimumPostcardTime) {
-				travelTime = minimumPostcardTime;
+			if(travelTime < minimumTravelTime) {
+				travelTime = minimumTravelTime;
 			}
-			if(tempTime < minimumArriveTime) {
-				tempTime = minimumArriveTime;
+			if(postcardTime < minimumPostcardTime) {
+				postcardTime = minimumPostcardTime;
 			}
 			// Keeps the postcard from arriving after the trip ends.
-			if(tempTime > travelTime) {
-				tempTime = travelTime;
+			if(postcardTime > travelTime) {
+				postcardTime = travelTime;
 			}
 
 			this.timeStartedTravel = System.DateTime.Now;
-			this.timeToSendPostcard = timeStartedTravel.AddMinutes(tempTime);
+			this.timeToSendPostcard = timeStartedTravel.AddMinutes(postcardTime);
 			this.timeToEndTravel = timeStartedTravel.AddMinutes(travelTime);
 		}
 
