@@ -56,12 +56,12 @@ namespace VeldaVel
         {
             // A second Game arriving with a reloaded scene is deactivated before it can overwrite
             // instance or load the save again.
-            if (_isSetup == true)
+            if (_isSetup)
             {
                 gameObject.SetActive(false);
                 return;
             }
-            else if (!_isSetup)
+            else
             {
                 DontDestroyOnLoad(gameObject);
                 _isSetup = true;
@@ -78,16 +78,16 @@ namespace VeldaVel
 
         public void SetupPlayer()
         {
-            Player _player = gameObject.GetComponent<Player>();
+            Player player = gameObject.GetComponent<Player>();
             // The first run writes a fresh save from the component's defaults; later runs load
             // over the same component.
             if (SaveManager.HasExistingSave(SaveList.PLAYER.ToString()))
             {
-                _player = Player.Load(_player);
+                player = Player.Load(player);
             }
             else
             {
-                _player = Player.Save(_player);
+                player = Player.Save(player);
             }
 
             // The overlay is kept across scene loads alongside the Game object.
@@ -117,8 +117,6 @@ namespace VeldaVel
         //This is meant to be loaded alongside the FameLevelsRecord
         public IPromise LoadStoreRecords()
         {
-            var localizationManager = GetComponent<LocalizationManager>();
-            var assetManager = GetComponent<AssetBundleManager>();
             storeRecords = new Wellador.JsonRecord<StoreItem>();
             var fieldIds = new string[] { "name", "description" };
             return LoadFromRecord(storeRecords, BundleType.PRE_SETUP_BUNDLE, "store", fieldIds);
@@ -126,10 +124,6 @@ namespace VeldaVel
 
         public IPromise LoadIngredientRecord()
         {
-            var localizationManager = GetComponent<LocalizationManager>();
-            var assetManager = GetComponent<AssetBundleManager>();
-            var promise = new Promise();
-
             ingredientJsonRecords = new Wellador.JsonRecord<Ingredient>();
             var fieldIds = new string[] { "name", "description" };
             return LoadFromRecord(ingredientJsonRecords, "base_scene_bundle", "ingredients", fieldIds);
@@ -137,10 +131,6 @@ namespace VeldaVel
 
         public IPromise LoadRecipeRecord()
         {
-            var localizationManager = GetComponent<LocalizationManager>();
-            var assetManager = GetComponent<AssetBundleManager>();
-            var promise = new Promise();
-
             recipeJsonRecords = new Wellador.JsonRecord<Recipe>();
             var fieldIds = new string[] { "recipeName", "descriptiveName", "description" };
             return LoadFromRecord(recipeJsonRecords, "base_scene_bundle", "recipes", fieldIds);
@@ -148,10 +138,6 @@ namespace VeldaVel
 
         public IPromise LoadPostcardRecord()
         {
-            var localizationManager = GetComponent<LocalizationManager>();
-            var assetManager = GetComponent<AssetBundleManager>();
-            var promise = new Promise();
-
             postcardJsonRecords = new Wellador.JsonRecord<Postcard>();
             var fieldIds = new string[] { "country", "name" };
             return LoadFromRecord(postcardJsonRecords, "base_scene_bundle", "postcards", fieldIds);
@@ -159,10 +145,6 @@ namespace VeldaVel
 
         public IPromise LoadChefsRecord()
         {
-            var localizationManager = GetComponent<LocalizationManager>();
-            var assetManager = GetComponent<AssetBundleManager>();
-            var promise = new Promise();
-
             chefRecords = new Wellador.JsonRecord<Chef>();
             var fieldIds = new string[] { "name", "title", "biography" };
             return LoadFromRecord(chefRecords, BundleType.PRE_SETUP_BUNDLE, "chefs", fieldIds);

@@ -53,9 +53,6 @@ namespace VeldaVel
         /// </summary>
         public void UpdateContents()
         {
-            var assetManager = Game.GetComponent<AssetBundleManager>();
-            var bundleIds = new string[] { "ingredients_bundle" };
-
             for (int iconIndex = 0; iconIndex < _maxIconCount; iconIndex++)
             {
                 Wellador.Debug.LogWarning("iconIndex is " + iconIndex);
@@ -64,34 +61,34 @@ namespace VeldaVel
                 // "InventionIngredientIcon1". Renaming them would create duplicates.
                 string idName = "InventionIngredientIcon" + (iconIndex + 1).ToString();
 
-                Transform _child = transform.Find(idName);
-                InventoryIcon _inventoryIcon = null;
-                if (_child == null)
+                Transform child = transform.Find(idName);
+                InventoryIcon inventoryIcon = null;
+                if (child == null)
                 {
-                    _inventoryIcon = Instantiate(iconPrefab) as InventoryIcon;
+                    inventoryIcon = Instantiate(iconPrefab) as InventoryIcon;
 
-                    _inventoryIcon.transform.SetParent(gameObject.transform);
-                    _inventoryIcon.transform.localScale = new Vector3(1f, 1f, 1f);
-                    _inventoryIcon.gameObject.name = idName;
-                    _inventoryIcon.Setup(_tooltip, _toCallOnIconSelected, _toCallOnIconDeselected, _useFlagIcon);
+                    inventoryIcon.transform.SetParent(gameObject.transform);
+                    inventoryIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+                    inventoryIcon.gameObject.name = idName;
+                    inventoryIcon.Setup(_tooltip, _toCallOnIconSelected, _toCallOnIconDeselected, _useFlagIcon);
 
                 }
                 else
                 {
-                    _inventoryIcon = _child.GetComponent<InventoryIcon>();
+                    inventoryIcon = child.GetComponent<InventoryIcon>();
                 }
 
                 // Activated first so reused icons hidden by an earlier, shorter list come back;
                 // slots past the data are hidden again.
-                _inventoryIcon.gameObject.SetActive(true);
+                inventoryIcon.gameObject.SetActive(true);
                 if (iconIndex < _inventoryIconDataArray.Length)
                 {
                     var data = _inventoryIconDataArray[iconIndex];
-                    _inventoryIcon.SetInventoryIconData(data);
+                    inventoryIcon.SetInventoryIconData(data);
                 }
                 else
                 {
-                    _inventoryIcon.gameObject.SetActive(false);
+                    inventoryIcon.gameObject.SetActive(false);
                 }
             }
         }
