@@ -116,8 +116,7 @@ namespace VeldaVel
                     // earlier choice, if any.
                     if (inventoryIconDataList.Count > 0)
                     {
-                        var inventoryIcon = inventoryIconDataList[0];
-                        UpdateDetailsSection(inventoryIcon.name);
+                        UpdateDetailsSection(inventoryIconDataList[0].name);
                     }
                 }
 
@@ -176,11 +175,11 @@ namespace VeldaVel
         /// <summary>
         /// Linear search by sprite name. Returns null when nothing matches.
         /// </summary>
-        private Sprite GetSpriteForChef(string iconId, Sprite[] sprites)
+        private Sprite GetSpriteForChef(string spriteName, Sprite[] sprites)
         {
             foreach (var sprite in sprites)
             {
-                if (sprite.name == iconId)
+                if (sprite.name == spriteName)
                 {
                     return sprite;
                 }

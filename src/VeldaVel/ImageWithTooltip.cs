@@ -30,7 +30,7 @@ namespace VeldaVel
             tooltip.SetText(_tooltipText);
 
             float xPosition = transform.position.x;
-            float yPosition = transform.position.y + (float)(GetComponent<RectTransform>().rect.height * transform.lossyScale.y * 0.75f);
+            float yPosition = transform.position.y + GetComponent<RectTransform>().rect.height * transform.lossyScale.y * 0.75f;
             float zPosition = tooltip.transform.position.z;
 
             tooltip.transform.position = new Vector3(xPosition, yPosition, zPosition);

@@ -49,7 +49,7 @@ namespace VeldaVel
 
     private void Start()
     {
-      _searchInputField = base.gameObject.GetComponent<TMP_InputField>();
+      _searchInputField = gameObject.GetComponent<TMP_InputField>();
     }
 
   #endregion
@@ -98,9 +98,9 @@ namespace VeldaVel
       // DEBUG
       string allCloseResults = string.Empty;
 
-      foreach (InventoryIconData inventoryIcon in _inventoryIconDataArray)
+      foreach (InventoryIconData inventoryIconData in _inventoryIconDataArray)
       {        
-        foreach(string searchableStr in inventoryIcon.searchableStrings)
+        foreach(string searchableStr in inventoryIconData.searchableStrings)
         {
           string lowerCaseSearchableStr = searchableStr.ToLower();
 
@@ -123,9 +123,9 @@ namespace VeldaVel
 
             // Each icon is added at most once even when several of its strings match, and the
             // results keep inventory order.
-            if(!searchResult.Contains(inventoryIcon)) // Even if we search multiple strings for the same inventory, we want each result in our search results only once.
+            if(!searchResult.Contains(inventoryIconData)) // Even if we search multiple strings for the same inventory, we want each result in our search results only once.
             {
-              searchResult.Add(inventoryIcon);
+              searchResult.Add(inventoryIconData);
             }
           }
         }

@@ -59,8 +59,8 @@ namespace VeldaVel
 
     private void Start()
     {
-      _tooltipLabel = base.GetComponentInChildren<TMP_Text>();
-      _bgImage = base.GetComponent<Image>();
+      _tooltipLabel = GetComponentInChildren<TMP_Text>();
+      _bgImage = GetComponent<Image>();
       // Starts hidden at once, with a duration of zero.
       Hide(0.0f);
     }

@@ -28,10 +28,10 @@ namespace VeldaVel
     /// The argument is a fame level number, looked up with GetFameLevel. Start passes
     /// currentFameLevel and onLeveledUp passes the new level.
     /// </summary>
-    public void UpdateFameLevel(uint amount)
+    public void UpdateFameLevel(uint level)
     {
-      JsonRecord<FameLevel> fameLevelRecords = Game.instance.fameLevelRecords as JsonRecord<FameLevel>;
-      FameLevel fameLevel = FameLevel.GetFameLevel(fameLevelRecords, amount);
+      JsonRecord<FameLevel> fameLevelRecords = Game.instance.fameLevelRecords;
+      FameLevel fameLevel = FameLevel.GetFameLevel(fameLevelRecords, level);
 
       fameLevelLabel.text = fameLevel.id;
 
