@@ -13,8 +13,6 @@ namespace VeldaVel
     {
         public static bool CanShowDailyLogin()
         {
-            var player = Game.GetComponent<Player>();
-
             var dayDifference = GetDayDifference();
             // -1 means there is no login history yet. Any later calendar day allows the screen
             // again.
@@ -31,20 +29,20 @@ namespace VeldaVel
             var player = Game.GetComponent<Player>();
             
             var dayDifference = GetDayDifference();
-            var loginCount = 0;
+            var currentDayNumber = 0;
             // Resetting replaces the list here. A difference of 1 continues the streak, for
             // example 3 stored dates give day 4. A difference of 0 passes 0.
             if (player.loginDates.Count >= 7 || dayDifference == -1 || dayDifference > 1)
             {
-                loginCount = 1;
+                currentDayNumber = 1;
                 player.loginDates = new List<DateTime>();
             }
             else if (dayDifference == 1)
             {
-                loginCount = player.loginDates.Count + 1;
+                currentDayNumber = player.loginDates.Count + 1;
             }
 
-            SceneSwitcher.SwitchToDailyLoginScene(loginCount, toCallOnSceneClosed);
+            SceneSwitcher.SwitchToDailyLoginScene(currentDayNumber, toCallOnSceneClosed);
         }
 
         private static int GetDayDifference()

@@ -119,7 +119,7 @@ namespace VeldaVel
 
 				// Get and assign the record to its button
 				DailyLogin dailyLogin = null;
-				_dailyLoginRecords.GetRecordById (((currentLoginRecordIndex + 1).ToString()))
+				_dailyLoginRecords.GetRecordById ((currentLoginRecordIndex + 1).ToString())
 					.MatchSome (record => {
 						dailyLogin = record;
 					});

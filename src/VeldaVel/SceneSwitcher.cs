@@ -15,8 +15,7 @@ namespace VeldaVel
 		#endregion
 
 	    public static void SwitchToDailyLoginScene(int currentDayNumber, UnityAction toCallOnSceneClosed) {
-		    Wellador.SceneParameters sceneParameters = null;
-		    sceneParameters = new Wellador.SceneParameters(new { currentDayNumber, toCallOnSceneClosed });
+		    Wellador.SceneParameters sceneParameters = new Wellador.SceneParameters(new { currentDayNumber, toCallOnSceneClosed });
 
 			Game.instance.loadingOverlay.Show(false);
             Wellador.SceneManager.LoadScene("DailyLoginScene", sceneParameters, null, Wellador.LoadSceneType.PUSH);
@@ -40,8 +39,7 @@ namespace VeldaVel
 
 		public static void SwitchToTutorialScene(string tutorialId, UnityAction<string> toCallOnSequenceEnded) {
 			string[] bundlesToLoad = new string[] { BundleType.CHEF_POSES_BUNDLE };
-			SceneParameters sceneParameters = null;
-			sceneParameters = new SceneParameters(new { tutorialId, toCallOnSequenceEnded });
+			SceneParameters sceneParameters = new SceneParameters(new { tutorialId, toCallOnSequenceEnded });
 
 			Game.instance.loadingOverlay.Show(false);
 			Wellador.SceneManager.LoadScene("TutorialScene", sceneParameters, CreateBundleLoadingParameter(bundlesToLoad), Wellador.LoadSceneType.PUSH);
@@ -100,8 +98,7 @@ namespace VeldaVel
 
 			string topmostScene = Wellador.SceneManager.GetTopmostScene(true);
 
-			string[] bundlesToUnload = null;
-			bundlesToUnload = new string[] {BundleType.QUIZ_SCENE_BUNDLE, BundleType.QUIZ_LIST_BUNDLE, BundleType.DISHES_BUNDLE, BundleType.QUIZ_TRIVIA_BUNDLE};
+			string[] bundlesToUnload = new string[] {BundleType.QUIZ_SCENE_BUNDLE, BundleType.QUIZ_LIST_BUNDLE, BundleType.DISHES_BUNDLE, BundleType.QUIZ_TRIVIA_BUNDLE};
 
 			Wellador.SceneManager.LoadScene("BaseScene", sceneParameters, CreateBundleLoadingParameter(bundlesToLoad.ToArray(), bundlesToUnload), Wellador.LoadSceneType.LOAD);
 		}
@@ -121,8 +118,7 @@ namespace VeldaVel
 		}
 
 		public static void SwitchToRecipesScene(bool tIsFromTravelModule, UnityAction<PackedItem[]> tToCallOnSceneClosed=null, PackedItem[] tSelectedRecipes=null) {
-			SceneParameters sceneParameters = null;
-			sceneParameters = new SceneParameters(new { isFromTravelModule = tIsFromTravelModule, toCallOnSceneClosed = tToCallOnSceneClosed, selectedRecipes = tSelectedRecipes });
+			SceneParameters sceneParameters = new SceneParameters(new { isFromTravelModule = tIsFromTravelModule, toCallOnSceneClosed = tToCallOnSceneClosed, selectedRecipes = tSelectedRecipes });
 
 			Game.instance.loadingOverlay.Show(true);
 			Wellador.SceneManager.LoadScene("RecipesScene", sceneParameters, null, Wellador.LoadSceneType.PUSH);
@@ -130,8 +126,7 @@ namespace VeldaVel
 
 		public static void SwitchToPackingScene(UnityAction toCallOnSceneClosed) {
 			Game.instance.loadingOverlay.Show(false);
-			SceneParameters sceneParameters = null;
-			sceneParameters = new SceneParameters(new { toCallOnSceneClosed });
+			SceneParameters sceneParameters = new SceneParameters(new { toCallOnSceneClosed });
 
 			Wellador.SceneManager.LoadScene("PackingScene", sceneParameters, null, Wellador.LoadSceneType.PUSH);
 		}
@@ -163,21 +158,21 @@ namespace VeldaVel
 			Game.instance.loadingOverlay.Show(true);
 
 			string[] bundlesToLoad = null;
-			QuizType qType = QuizType.TRIVIA;
+			QuizType quizType = QuizType.TRIVIA;
 			if(currentQuizType == "trivia") {
 				bundlesToLoad = new string[] { BundleType.QUIZ_SCENE_BUNDLE, BundleType.QUIZ_TRIVIA_BUNDLE, BundleType.CHEF_ICONS_BUNDLE};
-				qType = QuizType.TRIVIA;
+				quizType = QuizType.TRIVIA;
 			} else
 			if(currentQuizType == "ingredient") {
 				bundlesToLoad = new string[] { BundleType.QUIZ_SCENE_BUNDLE, BundleType.INGREDIENTS_BUNDLE, BundleType.CHEF_ICONS_BUNDLE};
-				qType = QuizType.INGREDIENT;
+				quizType = QuizType.INGREDIENT;
 			} else
 			{
 				bundlesToLoad = new string[] { BundleType.QUIZ_SCENE_BUNDLE, BundleType.DISHES_BUNDLE, BundleType.INGREDIENTS_BUNDLE, BundleType.CHEF_ICONS_BUNDLE};
-				qType = QuizType.DISH;
+				quizType = QuizType.DISH;
 			}
 
-			SceneParameters sceneParameters = new SceneParameters(new { quizNumberId, quizType = qType, quizSet });
+			SceneParameters sceneParameters = new SceneParameters(new { quizNumberId, quizType, quizSet });
 			Wellador.SceneManager.LoadScene("QuizScene", sceneParameters, CreateBundleLoadingParameter(bundlesToLoad), Wellador.LoadSceneType.LOAD);
 
 			// this is executed when the quizScene has been finished loading
