@@ -46,11 +46,11 @@ namespace VeldaVel
         public static void LocalizeThenCreateAndShow(string[] ids, LocalizationVariables[] variables = null, UnityAction tToCallOnButton1Clicked = null, UnityAction tToCallOnButton2Clicked = null, Sprite tIconSprite = null, AudioClip audioClipToPlay = null, bool enableSunburst = false, bool enableConfetti = false)
         {
             var assetManager = Game.GetComponent<AssetBundleManager>();
-            var localisationManager = Game.GetComponent<LocalizationManager>();
+            var localizationManager = Game.GetComponent<LocalizationManager>();
 
             // Lookup is asynchronous, so the scene is queued only after every text resolves; a
             // failed lookup logs the error and shows nothing.
-            localisationManager.GetLocalizedTexts(ids, assetManager, variables)
+            localizationManager.GetLocalizedTexts(ids, assetManager, variables)
             .Then(delegate(string[] texts)
             {
                 string button1String = null;
@@ -73,8 +73,6 @@ namespace VeldaVel
             {
                 Debug.LogError(exception);
             });
-
-            return;
         }
 
         public static void CreateAndShow(string tTitleString, string tMainString, string tButton1String, UnityAction tToCallOnButton1Clicked = null, string tButton2String = null, UnityAction tToCallOnButton2Clicked = null, Sprite tIconSprite = null, AudioClip audioClipToPlay = null, bool enableSunburst = false, bool enableConfetti = false)

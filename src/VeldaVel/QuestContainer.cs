@@ -26,7 +26,7 @@ namespace VeldaVel
 
   #region Private Fields
 
-    private UnityEngine.Events.UnityAction<Quest> _toCallOnButtonClicked;
+    private UnityAction<Quest> _toCallOnButtonClicked;
     private Quest _currentQuest;
     private QuestButtonType _buttonType;
 
@@ -34,7 +34,7 @@ namespace VeldaVel
 
   #region Public Functions    
 
-    public void Setup(Quest quest, OngoingQuest ongoingQuest, UnityEngine.Events.UnityAction<Quest> toCallOnButtonClicked)
+    public void Setup(Quest quest, OngoingQuest ongoingQuest, UnityAction<Quest> toCallOnButtonClicked)
     {
       nameLabel.text = quest.title;
       gemCountLabel.text = quest.rewardGemQuantity.ToString();
@@ -182,7 +182,7 @@ namespace VeldaVel
         "questButtonLabel"
       };
 
-      Wellador.MiscUtils.AssertIfNullFields(this, inspectorAssignedFields);
+      MiscUtils.AssertIfNullFields(this, inspectorAssignedFields);
     }
 
   #endregion

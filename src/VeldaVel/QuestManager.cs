@@ -123,9 +123,9 @@ namespace VeldaVel
 			Player player = Game.GetComponent<Player>();
 			List<OngoingQuest> quests = new List<OngoingQuest>();
 
-			foreach(OngoingQuest oq in player.ongoingQuests) {
-				if(oq != null && oq.questType == questType) {
-					quests.Add(oq);
+			foreach(OngoingQuest ongoingQuest in player.ongoingQuests) {
+				if(ongoingQuest != null && ongoingQuest.questType == questType) {
+					quests.Add(ongoingQuest);
 				}
 			}
 			return quests.ToArray();

@@ -95,7 +95,7 @@ namespace VeldaVel
             // are reused, others are created from the prefab.
             for (int index = 0; index < 3; ++index)
             {
-                var inGameName = "QuestContainer" + index;
+                var containerName = "QuestContainer" + index;
                 Quest quest = null;
                 if (index < quests.Length)
                 {
@@ -103,11 +103,11 @@ namespace VeldaVel
                 }
 
                 QuestContainer questContainer = null;
-                var target = questContainers.Find(inGameName);
+                var questContainerTransform = questContainers.Find(containerName);
 
-                if (target != null)
+                if (questContainerTransform != null)
                 {
-                    questContainer = target.GetComponent<QuestContainer>();
+                    questContainer = questContainerTransform.GetComponent<QuestContainer>();
 
                     // The return stops the whole loop; it is reached when quests run out, so every
                     // later slot is also empty.
@@ -129,7 +129,7 @@ namespace VeldaVel
                     // Created only when the slot is missing and has a quest, then parented and
                     // rescaled below.
                     questContainer = Instantiate(questContainerPrefab);
-                    questContainer.name = inGameName;
+                    questContainer.name = containerName;
                 }
 
                 var ongoingQuest = GetOngoingQuest(quest.id);

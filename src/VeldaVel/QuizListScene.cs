@@ -72,18 +72,18 @@ namespace VeldaVel
                     var ingredientRewardIds = new List<string>();
                     // Skips null or empty ingredient slots so only real reward ids are requested
                     // from the bundle.
-                    Action<string> tryAddStringArrayToIngredientRewardIds = ingredientUnlocked =>
+                    Action<string> tryAddIngredientRewardId = ingredientUnlocked =>
                     {
                         if (ingredientUnlocked != null && ingredientUnlocked != string.Empty)
                         {
                             ingredientRewardIds.Add(ingredientUnlocked);
                         }
                     };
-                    tryAddStringArrayToIngredientRewardIds(currentFameLevel.ingredientUnlocked1);
-                    tryAddStringArrayToIngredientRewardIds(currentFameLevel.ingredientUnlocked2);
-                    tryAddStringArrayToIngredientRewardIds(currentFameLevel.ingredientUnlocked3);
-                    tryAddStringArrayToIngredientRewardIds(currentFameLevel.ingredientUnlocked4);
-                    tryAddStringArrayToIngredientRewardIds(currentFameLevel.ingredientUnlocked5);
+                    tryAddIngredientRewardId(currentFameLevel.ingredientUnlocked1);
+                    tryAddIngredientRewardId(currentFameLevel.ingredientUnlocked2);
+                    tryAddIngredientRewardId(currentFameLevel.ingredientUnlocked3);
+                    tryAddIngredientRewardId(currentFameLevel.ingredientUnlocked4);
+                    tryAddIngredientRewardId(currentFameLevel.ingredientUnlocked5);
 
                     string[] ingredientBundleTags = new[] {"ingredients_bundle"};
 
@@ -110,7 +110,7 @@ namespace VeldaVel
                         return chefPromise;
                     }
                 })
-                .Then(tChefSprites =>
+                .Then(tChefSprite =>
                 {
                     // The overlay is hidden only after the quiz sets, localization and reward
                     // sprites are all loaded; a failure anywhere goes to the Catch below and
@@ -232,7 +232,6 @@ namespace VeldaVel
                 return;
             }
 
-            Player player = Game.GetComponent<Player>();
             SceneSwitcher.SwitchToBaseScene(null, true);
         }
 

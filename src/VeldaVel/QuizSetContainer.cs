@@ -176,7 +176,7 @@ namespace VeldaVel
 
     public void OnContainerClicked()
     {
-      AudioSource audioSource = base.gameObject.GetComponent<AudioSource>();
+      AudioSource audioSource = gameObject.GetComponent<AudioSource>();
       SfxManager sfxManager = Game.GetComponent<SfxManager>();
       audioSource.PlayOneShot(sfxManager.GetPreloadedSfx(SfxList.BUTTON_CHOOSE));
 
@@ -220,12 +220,12 @@ namespace VeldaVel
         return;
       }
 
-      string[] ids2 = null;
+      string[] notificationIds = null;
       UnityEngine.Events.UnityAction actionOnSelected = () =>
       {
         SceneManager.UnloadScene("NotificationScene");
 
-        ids2 = new string[]
+        notificationIds = new string[]
         {
           "UI_SUCCESS",
           "UI_QUIZ_UNLOCK_SUCCESS_MESSAGE",
@@ -234,7 +234,7 @@ namespace VeldaVel
 
         // Gems are deducted and the purchase saved only when the success dialog is confirmed, and
         // only after that does the quiz open.
-        NotificationScene.LocalizeThenCreateAndShow(ids2, null, () =>
+        NotificationScene.LocalizeThenCreateAndShow(notificationIds, null, () =>
         {
           // Unlock the quiz
           player.currentGemCount -= (uint) _gemCost;
@@ -247,7 +247,7 @@ namespace VeldaVel
         });
       };
 
-      ids2 = new string[]
+      notificationIds = new string[]
       {
         "UI_QUIZ_UNLOCK_HEADER",
         "UI_QUIZ_UNLOCK_MESSAGE",
@@ -256,8 +256,8 @@ namespace VeldaVel
       };
 
       // Only the message entry takes a variable, the gem cost. The array lines up index by index
-      // with ids2.
-      LocalizationVariables[] vars2 = new LocalizationVariables[]
+      // with notificationIds.
+      LocalizationVariables[] notificationVars = new LocalizationVariables[]
       {
         null,
         new LocalizationVariables(_gemCost.ToString()),
@@ -265,7 +265,7 @@ namespace VeldaVel
         null
       };
 
-      NotificationScene.LocalizeThenCreateAndShow(ids2, vars2, actionOnSelected);
+      NotificationScene.LocalizeThenCreateAndShow(notificationIds, notificationVars, actionOnSelected);
     }
 
     private void GoToQuizScene()

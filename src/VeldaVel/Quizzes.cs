@@ -72,7 +72,7 @@ namespace VeldaVel {
 			}
 
 			var saveFile = SaveManager.GenerateSaveFile<List<QuizQuestionSave>>(quizQuestionSaves);
-			var fileName = this.GetType().Name.ToString().ToLower();
+			var fileName = this.GetType().Name.ToLower();
 			SaveManager.SaveToFile<List<QuizQuestionSave>>(fileName, saveFile);
 		}
 
@@ -90,7 +90,6 @@ namespace VeldaVel {
 				"triviaQuestion", "triviaAnswer", "triviaChoice2", "triviaChoice3", "triviaChoice4"
 			};
 
-			LocalizationManager localizationManager = Game.GetComponent<LocalizationManager>();
 			return LocalizationManager.LocalizeDataObjects<QuizQuestion>(quizQuestions, keysToLocalize, assetManager, languageToUse);
 		}
 
@@ -253,7 +252,7 @@ namespace VeldaVel {
 				"id", "fameRewardDeductions", "hintsPurchased", "answerHistory"
 			};
 			
-			var fileName = this.GetType().Name.ToString().ToLower();
+			var fileName = this.GetType().Name.ToLower();
 			var saveFile = SaveManager.LoadFromFile<List<QuizQuestionSave>>(fileName);
 			if(saveFile.data == null || saveFile.data.Count <= 0) {
 				Debug.Log("SaveFile.data is either null or empty!");

@@ -152,7 +152,6 @@ namespace VeldaVel
             unlockedChefContainer.SetActive(false);
 
             AssetBundleManager assetBundleManager = Game.GetComponent<AssetBundleManager>();
-            LocalizationManager localizationManager = Game.GetComponent<LocalizationManager>();
 
             string[] bundlesToCheck = new string[] { "ingredients_bundle" };
             int count = 0;

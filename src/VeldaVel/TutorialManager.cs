@@ -23,7 +23,7 @@ namespace VeldaVel
         /// Does nothing when the tutorial is already finished, and onTutorialEnded is not called in
         /// that case.
         /// </summary>
-        public void StartTutorial(string tutorialId, UnityEngine.Events.UnityAction onTutorialEnded = null)
+        public void StartTutorial(string tutorialId, UnityAction onTutorialEnded = null)
         {
             Player player = Game.GetComponent<Player>();
             if (player.finishedTutorials.Contains(tutorialId))
