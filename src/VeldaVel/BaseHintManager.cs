@@ -205,9 +205,9 @@ namespace VeldaVel
                 ingredients.Add(hint.ingredient3Id);                
             }
                 
-            var bundleType = new[] {BundleType.INGREDIENTS_BUNDLE};
+            var bundlesToCheck = new[] {BundleType.INGREDIENTS_BUNDLE};
             
-            assetManager.FetchAssets<Sprite>(bundleType, ingredients.ToArray(), true).Then(
+            assetManager.FetchAssets<Sprite>(bundlesToCheck, ingredients.ToArray(), true).Then(
                 delegate(Sprite[] sprites)
                 {
                     // Fewer than three sprites means the bubble is never shown, even though the

@@ -94,7 +94,7 @@ namespace VeldaVel
 				return;
 
 			// Update icon to look deselected
-			InventoryIcon inventoryIcon = GetInventoryIconById (name);
+			InventoryIcon inventoryIcon = GetInventoryIconByName (name);
 			if (inventoryIcon != null)
 				inventoryIcon.Deselect ();
 
@@ -123,7 +123,7 @@ namespace VeldaVel
 		{
 			foreach (SelectedIngredient selectedIngredient in _selectedIngredients)
 			{
-				InventoryIcon inventoryIcon = GetInventoryIconById (selectedIngredient.inventoryIconData.name);
+				InventoryIcon inventoryIcon = GetInventoryIconByName (selectedIngredient.inventoryIconData.name);
 				if (inventoryIcon != null)
 					inventoryIcon.Deselect ();
 			}
@@ -218,7 +218,7 @@ namespace VeldaVel
 			}
 		}
 
-		private InventoryIcon GetInventoryIconById (string name)
+		private InventoryIcon GetInventoryIconByName (string name)
 		{
 			foreach (InventoryIconData iconData in inventoryContainer.inventoryIconDataArray)
 			{
@@ -234,14 +234,14 @@ namespace VeldaVel
 			{
 				foreach (InventoryIconData iconData in inventoryContainer.inventoryIconDataArray)
 				{
-					foreach (string preselectedIngredientId in _preselectedIngredients)
+					foreach (string preselectedIngredientName in _preselectedIngredients)
 					{
-						// The matched id is removed, then the loop breaks, so the list being
-						// enumerated is never changed mid-loop; each id is selected at most once.
-						if (iconData.name == preselectedIngredientId)
+						// The matched name is removed, then the loop breaks, so the list being
+						// enumerated is never changed mid-loop; each name is selected at most once.
+						if (iconData.name == preselectedIngredientName)
 						{
 							OnSelectedIngredient (iconData);
-							_preselectedIngredients.Remove (preselectedIngredientId);
+							_preselectedIngredients.Remove (preselectedIngredientName);
 							break;
 						}
 
@@ -264,7 +264,6 @@ namespace VeldaVel
 
 			// Fetch the assets via cache
 			AssetBundleManager assetBundleManager = Game.GetComponent<AssetBundleManager>();
-			LocalizationManager localizationManager = Game.GetComponent<LocalizationManager> ();
 			string[] bundlesToCheck = new string[] { "ingredients_bundle" };
 			assetBundleManager.FetchAssets<Sprite>(bundlesToCheck, availableIngredientIds)
 				.Then(sprites => {
@@ -317,10 +316,10 @@ namespace VeldaVel
 			searchFilterField.ManualSearch (ingredientType, 1f);
 		}
 		
-		private List<string> ConvertSelectedIngredientsToIds(List<SelectedIngredient> selectedArray)
+		private List<string> ConvertSelectedIngredientsToIds(List<SelectedIngredient> selectedIngredients)
 		{
 			List<string> ingredientIds = new List<string>();
-			foreach (SelectedIngredient selectedIngredient in selectedArray)
+			foreach (SelectedIngredient selectedIngredient in selectedIngredients)
 			{
 				ingredientIds.Add(selectedIngredient.ingredient.id);
 			}

@@ -50,7 +50,7 @@ namespace VeldaVel
         /// Called by the inventory container when an icon is tapped. Browsing mode only refreshes
         /// the detail panel; travel mode also marks the icon and records the pick.
         /// </summary>
-        private void OnSelectedIngredient(
+        private void OnSelectedRecipe(
             InventoryIconData inventoryIconData)
         {
             // The limit is three picks. Once three are held, a tap on any other icon does nothing,
@@ -71,7 +71,7 @@ namespace VeldaVel
             if (_isFromTravelModule)
             {
                 // The id stored is the icon data's name, which Start fills with recipe.id;
-                // OnDeselectedIngredient and the preselection check in Start both compare against
+                // OnDeselectedRecipe and the preselection check in Start both compare against
                 // that id.
                 _selectedRecipes.Add(new PackedItem(inventoryIconData.name, inventoryIconData.sprite));
             }
@@ -83,7 +83,7 @@ namespace VeldaVel
         /// Outside travel mode there is no selection to undo, so this returns before touching the
         /// icon or the list.
         /// </summary>
-        private void OnDeselectedIngredient(InventoryIconData inventoryIconData)
+        private void OnDeselectedRecipe(InventoryIconData inventoryIconData)
         {
             if (!_isFromTravelModule)
             {
@@ -178,8 +178,8 @@ namespace VeldaVel
             }
             inventoryContainer.Setup(
                 tooltip,
-                OnSelectedIngredient,
-                OnDeselectedIngredient,
+                OnSelectedRecipe,
+                OnDeselectedRecipe,
                 needsToShowSelectedIcon);
 
             Player player = Game.GetComponent<Player>();
