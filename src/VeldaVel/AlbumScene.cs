@@ -39,7 +39,7 @@ namespace VeldaVel {
 			MiscUtils.AssertIfNullFields(this, fieldsToAssert);
 			
 			var screenSwipeDetector = gameObject.GetComponent<ScreenSwipeDetector>();
-			screenSwipeDetector.onSwipedHorizontally += new ScreenSwipeDetector.SwipedDelegate(OnSwipedHorizontally);
+			screenSwipeDetector.onSwipedHorizontally += OnSwipedHorizontally;
 
 			Player player = Game.GetComponent<Player>();
 
@@ -67,13 +67,13 @@ namespace VeldaVel {
 			assetManager.FetchAssets<Sprite>(
 				"chef_poses_bundle", chefPoseIds, false, true
 			).Then(sprites => {
-				this._posesSprites = MiscUtils.CreateSpriteDictionary<Sprite>(sprites);;
+				this._posesSprites = MiscUtils.CreateSpriteDictionary<Sprite>(sprites);
 				
 				return assetManager.FetchAssets<Sprite>(
 					"postcards_bundle", postcardIds.ToArray(), false, false
 				);
 			}).Then(sprites => {
-				this._postcardSpriteDict = MiscUtils.CreateSpriteDictionary<Sprite>(sprites);;
+				this._postcardSpriteDict = MiscUtils.CreateSpriteDictionary<Sprite>(sprites);
 
 				// A chef id that is not unlocked gives -1, which the guard below keeps out, so
 				// details are not drawn.
@@ -232,8 +232,8 @@ namespace VeldaVel {
 			Player player = Game.GetComponent<Player>();
 
 			int i = 0;
-			foreach(string t_chefId in player.unlockedChefs) {
-				if(t_chefId == chefId) {
+			foreach(string unlockedChefId in player.unlockedChefs) {
+				if(unlockedChefId == chefId) {
 					return i;
 				}
 				i++;
@@ -281,8 +281,8 @@ namespace VeldaVel {
 				goldPostcardThumbnail.GetComponent<Button>().onClick.RemoveAllListeners();
 			}
 
-			int n = 0;
-			int g = 0;
+			int normalIndex = 0;
+			int goldIndex = 0;
 			foreach(PlayerPostcard postcard in player.receivedPostcards) {
 				if(postcard.sender != chefId) {
 					continue;
@@ -291,10 +291,10 @@ namespace VeldaVel {
 				PostcardThumbnail postcardThumbnail = null;
 				Transform postcardTransform = null;
 				if(postcard.isAspiration) {
-					postcardTransform = goldPostcardsContainer.Find("GoldPostcard"+g);
+					postcardTransform = goldPostcardsContainer.Find("GoldPostcard"+goldIndex);
 				} 
 				else {
-					postcardTransform = postcardsContainer.Find("Postcard"+n);
+					postcardTransform = postcardsContainer.Find("Postcard"+normalIndex);
 				}
 				if(postcardTransform != null) {
 					postcardThumbnail = postcardTransform.gameObject.GetComponent<PostcardThumbnail>();
@@ -305,7 +305,7 @@ namespace VeldaVel {
 				// next time.
 				if(postcardThumbnail == null) {
 					postcardThumbnail = Instantiate<PostcardThumbnail>(postcardThumbnailPrefab);
-					postcardThumbnail.name = "Postcard"+n;
+					postcardThumbnail.name = "Postcard"+normalIndex;
 				}
 				Sprite postcardSprite = GetPostcardSprite(postcard);
 				Sprite borderSprite = this._postcardSpriteDict["border_normal"];
@@ -315,7 +315,7 @@ namespace VeldaVel {
 					borderSprite = this._postcardSpriteDict["border_gold"];
 				}
 				postcardThumbnail.SetupSprites(postcardType, postcardSprite, borderSprite);
-				int shownIndex = postcard.isAspiration ? g : n;
+				int shownIndex = postcard.isAspiration ? goldIndex : normalIndex;
 				postcardThumbnail.SetOnClickListener(delegate() {
 					this._shownPostcardType = postcardType;
 					this._shownPostcardIndex = shownIndex;
@@ -329,17 +329,17 @@ namespace VeldaVel {
 				// until a thumbnail's click sets them to its own as the start point for swipes.
 				if(postcard.isAspiration) {
 					this._shownPostcardType = PostcardType.GOLD;
-					this._shownPostcardIndex = g;
+					this._shownPostcardIndex = goldIndex;
 					
-					g++;
+					goldIndex++;
 				}
 				else {
 					this._shownPostcardType = PostcardType.NORMAL;
-					this._shownPostcardIndex = n;
+					this._shownPostcardIndex = normalIndex;
 
 					postcardThumbnail.transform.SetParent(postcardsContainer);
 					postcardThumbnail.transform.localScale = new Vector3(1,1,1);
-					n++;
+					normalIndex++;
 				}
 			}
 		}
