@@ -33,7 +33,7 @@ namespace VeldaVel
         /// While true, navigation, the hint panel and leaving the scene are ignored. This keeps the
         /// one-second pause after a correct answer from racing a manual move to another question.
         /// </summary>
-        private bool _onPlayingCorrectAnimation;
+        private bool _isPlayingCorrectAnimation;
         public GameObject quizContainerCanvas;
         public TMP_Text questionLabel;
         public TMP_Text answerLabel1;
@@ -127,7 +127,7 @@ namespace VeldaVel
 
             Debug.Log("QuizScene start");
 
-            _onPlayingCorrectAnimation = false;
+            _isPlayingCorrectAnimation = false;
 
             // Timers created here only advance through Update. Every WaitFor delay in this scene
             // depends on Update ticking this instance.
@@ -173,7 +173,7 @@ namespace VeldaVel
             List<string> ingredientRewardIds = new List<string>();
             // Only non-empty unlock names are collected, so blank slots in the set data never
             // request an asset.
-            System.Action<string> addIngredientRewardIds = (string ingredientUnlocked) =>
+            Action<string> addIngredientRewardIds = (string ingredientUnlocked) =>
             {
                 if (ingredientUnlocked != null && ingredientUnlocked != String.Empty)
                 {
@@ -197,16 +197,16 @@ namespace VeldaVel
                 // finished, no match is found and the starting index is kept, which is zero on a
                 // fresh scene.
                 string id = _currentQuizIds[_currentQuizIndex];
-                int count = 0;
-                foreach (string a in _currentQuizIds)
+                int index = 0;
+                foreach (string quizId in _currentQuizIds)
                 {
-                    if (!player.HasFinishedQuizQuestion(a))
+                    if (!player.HasFinishedQuizQuestion(quizId))
                     {
-                        id = _currentQuizIds[count];
-                        _currentQuizIndex = count;
+                        id = _currentQuizIds[index];
+                        _currentQuizIndex = index;
                         break;
                     }
-                    count++;
+                    index++;
                 }
 
                 UpdateVisibleNavButtons();
@@ -328,11 +328,10 @@ namespace VeldaVel
                 else
                 {
                     string[] assetIds = new string[] { "quiz_trivia_bundle" };
-                    string assetName = quiz.triviaImage;
 
                     assetManager.FetchAsset<Sprite>(
                         assetIds,
-                        assetName,
+                        quiz.triviaImage,
                         cacheAssets: false)
                     .Done(asset =>
                     {
@@ -372,12 +371,12 @@ namespace VeldaVel
                 }
                 // Answers may list several accepted spellings separated by commas. Only the first
                 // is shown. For example, "tomato,tomatoes" shows "Tomato".
-                answer = Wellador.MiscUtils.CapitalizeFirstLetters(answer.Split(',')[0]);
+                answer = MiscUtils.CapitalizeFirstLetters(answer.Split(',')[0]);
 
                 localizationManager.GetLocalizedText("UI_QUIZ_ANSWER_PREFIX", assetManager)
-                .Then((string answerLabel) =>
+                .Then((string answerPrefix) =>
                 {
-                    finalAnswerLabel.SetText("<color=#008912FF>" + answerLabel + "<color=\"black\"> " + answer);
+                    finalAnswerLabel.SetText("<color=#008912FF>" + answerPrefix + "<color=\"black\"> " + answer);
                     finalAnswerLabel.transform.parent.gameObject.SetActive(true);
                 });
 
@@ -415,7 +414,7 @@ namespace VeldaVel
                     questionLabel.transform.parent.gameObject.SetActive(false);
                 }
 
-                string[] arr = null;
+                string[] choices = null;
 
                 // Choices are shuffled once and kept on the question. Their order therefore stays
                 // the same when the player moves away and comes back, and button indices keep
@@ -425,11 +424,11 @@ namespace VeldaVel
                     quiz.randomizedChoices = QuizQuestion.GetRandomizedChoices(quiz);
                 }
 
-                arr = quiz.randomizedChoices;
+                choices = quiz.randomizedChoices;
 
-                for (var i = 0; i < arr.Length; i++)
+                for (var i = 0; i < choices.Length; i++)
                 {
-                    string choice = arr[i];
+                    string choice = choices[i];
                     Button choiceButton = null;
 
                     // Choice positions 0 to 3 map to the four answer buttons in order.
@@ -693,7 +692,7 @@ namespace VeldaVel
 
         public void OnHintContainerClicked()
         {
-            if (_onPlayingCorrectAnimation)
+            if (_isPlayingCorrectAnimation)
             {
                 return;
             }
@@ -714,7 +713,7 @@ namespace VeldaVel
 
         public void OnNextQuizButtonClicked()
         {
-            if (_onPlayingCorrectAnimation)
+            if (_isPlayingCorrectAnimation)
             {
                 return;
             }
@@ -738,7 +737,7 @@ namespace VeldaVel
 
         public void OnPreviousQuizButtonClicked()
         {
-            if (_onPlayingCorrectAnimation)
+            if (_isPlayingCorrectAnimation)
             {
                 return;
             }
@@ -838,7 +837,7 @@ namespace VeldaVel
 
         public void OnQuizListSceneButtonClicked()
         {
-            if (_onPlayingCorrectAnimation)
+            if (_isPlayingCorrectAnimation)
             {
                 return;
             }
@@ -848,7 +847,7 @@ namespace VeldaVel
 
         public void OnBaseSceneButtonClicked()
         {
-            if (_onPlayingCorrectAnimation)
+            if (_isPlayingCorrectAnimation)
             {
                 return;
             }
@@ -936,32 +935,32 @@ namespace VeldaVel
                 animationText.color = new Color32(0, 137, 18, 255);
                 long fameReward = Game.instance.globalConfig.scoreMax + quizQuestion.fameRewardDeductions;
                 if (fameReward < Game.instance.globalConfig.scoreMin) { fameReward = Game.instance.globalConfig.scoreMin; }
-                string soundText = null;
+                string correctText = null;
 
                 if (fameReward >= 100) // perfect
                 {
                     audioSource.PlayOneShot(sfxManager.GetPreloadedSfx(SfxList.TREASURE_HEAVY));
-                    soundText = "UI_PERFECT";
+                    correctText = "UI_PERFECT";
                 }
                 else
                 {
                     audioSource.PlayOneShot(sfxManager.GetPreloadedSfx(SfxList.TREASURE_MEDIUM));
-                    soundText = "UI_CORRECT";
+                    correctText = "UI_CORRECT";
                 }
 
                 correctAnimation.GetComponentInChildren<LocalizableText>().Setup(
                     "%s1",
-                    soundText,
+                    correctText,
                     localizationManager,
                     assetManager);
 
                 // The reward is recorded with the finished question before the set-complete check,
                 // so the question just solved counts toward finishing the set.
-                FinishedQuizQuestion finishedQQ = new FinishedQuizQuestion();
-                finishedQQ.quizQuestionId = quizQuestion.id;
+                FinishedQuizQuestion finishedQuestion = new FinishedQuizQuestion();
+                finishedQuestion.quizQuestionId = quizQuestion.id;
                 // The clamped reward is cast to unsigned for storage and for the fame total.
-                finishedQQ.fameRewardsEarned = (uint)fameReward;
-                player.AddFinishedQuizQuestion(finishedQQ);
+                finishedQuestion.fameRewardsEarned = (uint)fameReward;
+                player.AddFinishedQuizQuestion(finishedQuestion);
 
                 bool hasFinishedSet = true;
                 foreach (string id in _currentQuizIds)
@@ -977,7 +976,7 @@ namespace VeldaVel
                 messageSection.SetActive(true);
                 messageLabel.GetComponent<LocalizableText>()
                     .Setup("%s1 <sprite=0> " + fameReward.ToString(),
-                    soundText,
+                    correctText,
                     localizationManager,
                     assetManager);
 
@@ -988,8 +987,6 @@ namespace VeldaVel
 
                 QuestManager questManager = Game.GetComponent<QuestManager>();
                 questManager.HandleQuizQuestionQuest(quizQuestion);
-
-                TutorialManager tutorialManager = Game.GetComponent<TutorialManager>();
 
                 // When the set is finished, the set is recorded and the complete notice follows
                 // after half a second. Input is not locked here, so the player can still navigate
@@ -1014,9 +1011,9 @@ namespace VeldaVel
                     // second. After that the screen moves to the next question and may show an ad.
                     // The flag is cleared before moving, because OnNextQuizButtonClicked returns
                     // early while it is set.
-                    _onPlayingCorrectAnimation = true;
+                    _isPlayingCorrectAnimation = true;
                     _promiseTimer.WaitFor(1.0f).Then(()=>
-                    {_onPlayingCorrectAnimation = false;
+                    {_isPlayingCorrectAnimation = false;
                         OnNextQuizButtonClicked();
                         HandleSolvedQuizzesAdShowing();
                     });
@@ -1147,7 +1144,7 @@ namespace VeldaVel
         /// load, the error is logged and the notice appears without it. The quiz-set quest is
         /// updated either way.
         /// </summary>
-        private void OnFinishedQuizSet(Player player, uint fameReward)
+        private void OnFinishedQuizSet(Player player, uint totalFameReward)
         {
             AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
             SfxManager sfxManager = Game.GetComponent<SfxManager>();
@@ -1186,7 +1183,7 @@ namespace VeldaVel
                 null, sprite, null, true);
             };
 
-            MedalType medalEarned = _currentQuizSet.GetMedalType(fameReward);
+            MedalType medalEarned = _currentQuizSet.GetMedalType(totalFameReward);
 
             if (medalEarned != MedalType.NONE)
             {
