@@ -41,7 +41,7 @@ namespace VeldaVel
         /// Set by OnLeveledUp while the mail sequence runs, so the level-up rewards are shown in
         /// place of the video ad once the last postcard closes.
         /// </summary>
-        private bool _onLeveledUpDuringSequence = false;
+        private bool _hasLeveledUpDuringSequence = false;
 
         // Bool variables to check on resume.
         private static bool _hasBeenSetup = false;
@@ -116,7 +116,6 @@ namespace VeldaVel
 
             string[] availableChefs = null;
 
-            var localizationManager = Game.GetComponent<LocalizationManager>();
             var assetManager = Game.GetComponent<AssetBundleManager>();
 
             assetManager.FetchAsset<Sprite>("base_" + player.currentActiveTheme + "_bundle", "collectible_" + player.currentActiveTheme + "_bg")
@@ -252,9 +251,9 @@ namespace VeldaVel
 
                 // With no postcards the step resolves to null and _postcardSprites stays null.
                 // OpenMailScene then relies on _arrivedPostcards being empty.
-                var p = new Promise<Sprite[]>();
-                p.Resolve(null);
-                return p;
+                var promise = new Promise<Sprite[]>();
+                promise.Resolve(null);
+                return promise;
 
             }).Then(sprites =>
             {
@@ -393,7 +392,7 @@ namespace VeldaVel
                 }
             }
 
-            var availableObjectIdsQueue = new List<string>(availableObjectIds);
+            var availableObjectIdList = new List<string>(availableObjectIds);
             var baseObjects = _objectsContainer.gameObject.GetComponentsInChildren<BaseObject>();
             MiscUtils.ShuffleArray(baseObjects);
             var priorityCharacterPositions = new List<CharacterPosition>();
@@ -401,7 +400,7 @@ namespace VeldaVel
             {
                 foreach (var characterPosition in baseObject.characterPositions)
                 {
-                    if (availableObjectIdsQueue.Contains(baseObject.name))
+                    if (availableObjectIdList.Contains(baseObject.name))
                     {
                         if (characterPosition.isPlacementPriority)
                         {
@@ -426,14 +425,14 @@ namespace VeldaVel
 
             foreach (var objectId in availableObjectIds)
             {
-                var containerTransform = _objectsContainer.transform.Find(objectId);
-                if (containerTransform == null)
+                var objectTransform = _objectsContainer.transform.Find(objectId);
+                if (objectTransform == null)
                 {
                     Debug.LogWarning("Could not get the object " + objectId);
                     continue;
                 }
 
-                var baseObject = containerTransform.GetComponent<BaseObject>();
+                var baseObject = objectTransform.GetComponent<BaseObject>();
                 baseObject.Setup(GetBaseObjectSpriteFor(objectId));
                 baseObject.gameObject.SetActive(true);
 
@@ -535,15 +534,15 @@ namespace VeldaVel
             }
 
             // Get the departure area.
-            var departurePosition = _objectsContainer.transform.Find("departure_area");
+            var departureArea = _objectsContainer.transform.Find("departure_area");
             // The "departure_area" child must exist in every theme container, or this line throws.
-            var luggageFader = departurePosition.GetComponentInChildren<SpriteRendererFader>();
+            var luggageFader = departureArea.GetComponentInChildren<SpriteRendererFader>();
 
             // If the chef is departing, hide their presence from the character position and show in inside the luggage.
             if (_departingChef != null)
             {
                 // Add the chef.
-                var characterPosition = departurePosition.GetComponentInChildren<CharacterPosition>();
+                var characterPosition = departureArea.GetComponentInChildren<CharacterPosition>();
                 // The final false argument is the one thing that differs from the resident-chef
                 // calls.
                 characterPosition.AssignChef(_departingChef, GetSkeletonDataFor(_departingChef), this, false);
@@ -552,7 +551,7 @@ namespace VeldaVel
                 // into their luggage.
                 _promiseTimer.WaitFor(3).Then(delegate
                 {
-                    var chefFader = departurePosition.GetComponentInChildren<Wellador.SkeletonAnimationFader>();
+                    var chefFader = departureArea.GetComponentInChildren<Wellador.SkeletonAnimationFader>();
                     chefFader.FadeTo(1, 0, 0.75f);
 
                     if (luggageFader != null)
@@ -769,7 +768,7 @@ namespace VeldaVel
             // Subscribed only while fame is added in this loop, so level-ups caused by the
             // postcards are the ones recorded.
             player.onLeveledUp += OnLeveledUp;
-            _onLeveledUpDuringSequence = false;
+            _hasLeveledUpDuringSequence = false;
 
             var index = 0;
 
@@ -812,10 +811,10 @@ namespace VeldaVel
 
                 // Mark this postcard as open.
                 playerPostcard.isOpened = true;
-                var p = player.GetPostcard(playerPostcard.id, playerPostcard.sender);
-                if (p != null)
+                var ownedPlayerPostcard = player.GetPostcard(playerPostcard.id, playerPostcard.sender);
+                if (ownedPlayerPostcard != null)
                 {
-                    p.isOpened = true;
+                    ownedPlayerPostcard.isOpened = true;
                 }
 
                 index++;
@@ -827,9 +826,9 @@ namespace VeldaVel
             mailboxIcon.SetToEmpty();
         }
 
-        private void OnLeveledUp(uint amount)
+        private void OnLeveledUp(uint currentLevel)
         {
-            _onLeveledUpDuringSequence = true;
+            _hasLeveledUpDuringSequence = true;
         }
 
         private void ToCallOnMailSequenceEnded()
@@ -841,10 +840,10 @@ namespace VeldaVel
 
             // A level-up during the sequence shows the rewards scene in place of the video ad
             // prompt.
-            if (_onLeveledUpDuringSequence)
+            if (_hasLeveledUpDuringSequence)
             {
                 RewardsScene.CreateAndShow(null);
-                _onLeveledUpDuringSequence = false;
+                _hasLeveledUpDuringSequence = false;
             }
             else
             {
