@@ -704,21 +704,21 @@ namespace VeldaVel
     private bool IsStoreItemEquipped(StoreItem storeItem)
     {
       Player player = Game.GetComponent<Player>();
-      var splitedString = storeItem.id.Split(new char[] { '_' });
+      var splittedStoreItemId = storeItem.id.Split(new char[] { '_' });
 
       switch (storeItem.category)
       {
         case "theme":
           // Split never returns null; an id with no underscore throws at index 1.
-          return splitedString != null && player.currentActiveTheme == splitedString[1];
+          return splittedStoreItemId != null && player.currentActiveTheme == splittedStoreItemId[1];
         case "furniture":
           {
             break;
           }
         case "skins":
           {
-            var chefId = splitedString[0];
-            var skinId = splitedString[1];
+            var chefId = splittedStoreItemId[0];
+            var skinId = splittedStoreItemId[1];
 
             if (skinId == SkinManager.GetEquippedSkinForChef(chefId))
             {
