@@ -65,12 +65,12 @@ namespace VeldaVel {
 			AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
 			
 			assetManager.FetchAssets<Sprite>(
-				"chef_poses_bundle", chefPoseIds, false, true
+				BundleType.CHEF_POSES_BUNDLE, chefPoseIds, false, true
 			).Then(sprites => {
 				this._posesSprites = MiscUtils.CreateSpriteDictionary<Sprite>(sprites);
 				
 				return assetManager.FetchAssets<Sprite>(
-					"postcards_bundle", postcardIds.ToArray(), false, false
+					BundleType.POSTCARDS_BUNDLE, postcardIds.ToArray(), false, false
 				);
 			}).Then(sprites => {
 				this._postcardSpriteDict = MiscUtils.CreateSpriteDictionary<Sprite>(sprites);

@@ -147,7 +147,7 @@ namespace VeldaVel
                     }
                 }
 
-                return assetManager.FetchAssets<Sprite>(new[] { "recipes_bundle" }, recipeIds.ToArray());
+                return assetManager.FetchAssets<Sprite>(new[] { BundleType.RECIPES_BUNDLE }, recipeIds.ToArray());
             }).Then(recipeSprites =>
             {
                 _recipeSprites = new List<Sprite>(recipeSprites);
@@ -169,7 +169,7 @@ namespace VeldaVel
                     }
                 }
 
-                return assetManager.FetchAssets<Sprite>(new[] { "ingredients_bundle" }, ingredientIds.ToArray());
+                return assetManager.FetchAssets<Sprite>(new[] { BundleType.INGREDIENTS_BUNDLE }, ingredientIds.ToArray());
             }).Then(ingredientSprites =>
             {
                 _ingredientSprites = new List<Sprite>(ingredientSprites);
@@ -231,7 +231,7 @@ namespace VeldaVel
                     chefSkeletonDataIds.Add(SkinManager.GetSkeletonDataIdForChef(_departingChef));
                 }
 
-                return assetManager.FetchAssets<SkeletonDataAsset>("chef_spine_bundle", chefSkeletonDataIds.ToArray());
+                return assetManager.FetchAssets<SkeletonDataAsset>(BundleType.CHEF_SPINE_BUNDLE, chefSkeletonDataIds.ToArray());
             }).Then((tSkeletonDataArray) =>
             {
                 _skeletonDataArray = tSkeletonDataArray;
@@ -246,7 +246,7 @@ namespace VeldaVel
                         postcardSpriteIds.Add(playerPostcard.id);
                     }
 
-                    return assetManager.FetchAssets<Sprite>("postcards_bundle", postcardSpriteIds.ToArray(), false, false);
+                    return assetManager.FetchAssets<Sprite>(BundleType.POSTCARDS_BUNDLE, postcardSpriteIds.ToArray(), false, false);
                 }
 
                 // With no postcards the step resolves to null and _postcardSprites stays null.

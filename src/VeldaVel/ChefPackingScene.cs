@@ -62,7 +62,7 @@ namespace VeldaVel
             InventoryIconData selectedChefIconData = null;
             var inventoryIconDataList = new System.Collections.Generic.List<InventoryIconData>();
 
-            assetManager.FetchAssets<Sprite>("chef_icons_bundle", chefIconIds).Then(sprites =>
+            assetManager.FetchAssets<Sprite>(BundleType.CHEF_ICONS_BUNDLE, chefIconIds).Then(sprites =>
             {
                 foreach (var chefId in availableChefIds)
                 {
@@ -97,7 +97,7 @@ namespace VeldaVel
                 inventoryContainer.SetInventoryIcons(inventoryIconDataList.ToArray());
                 inventoryContainer.UpdateContents();
 
-                return assetManager.FetchAssets<Sprite>("chef_poses_bundle", chefPoseIds, true, true);
+                return assetManager.FetchAssets<Sprite>(BundleType.CHEF_POSES_BUNDLE, chefPoseIds, true, true);
             }).Then(sprites =>
             {
                 _posesSprites = sprites;

@@ -89,7 +89,7 @@ namespace VeldaVel
 			_dailyLoginRecords = new JsonRecord<DailyLogin> ();
 			// The scene is built only after the record file has loaded; until then the loading
 			// overlay stays up.
-			_dailyLoginRecords.LoadAllRecordsFromFile ("base_scene_bundle", "daily_login", assetBundleManager).Then (() => {
+			_dailyLoginRecords.LoadAllRecordsFromFile (BundleType.BASE_SCENE_BUNDLE, "daily_login", assetBundleManager).Then (() => {
 
 				SetupScene ();
 

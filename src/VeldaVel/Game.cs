@@ -126,21 +126,21 @@ namespace VeldaVel
         {
             ingredientJsonRecords = new Wellador.JsonRecord<Ingredient>();
             var fieldIds = new string[] { "name", "description" };
-            return LoadFromRecord(ingredientJsonRecords, "base_scene_bundle", "ingredients", fieldIds);
+            return LoadFromRecord(ingredientJsonRecords, BundleType.BASE_SCENE_BUNDLE, "ingredients", fieldIds);
         }
 
         public IPromise LoadRecipeRecord()
         {
             recipeJsonRecords = new Wellador.JsonRecord<Recipe>();
             var fieldIds = new string[] { "recipeName", "descriptiveName", "description" };
-            return LoadFromRecord(recipeJsonRecords, "base_scene_bundle", "recipes", fieldIds);
+            return LoadFromRecord(recipeJsonRecords, BundleType.BASE_SCENE_BUNDLE, "recipes", fieldIds);
         }
 
         public IPromise LoadPostcardRecord()
         {
             postcardJsonRecords = new Wellador.JsonRecord<Postcard>();
             var fieldIds = new string[] { "country", "name" };
-            return LoadFromRecord(postcardJsonRecords, "base_scene_bundle", "postcards", fieldIds);
+            return LoadFromRecord(postcardJsonRecords, BundleType.BASE_SCENE_BUNDLE, "postcards", fieldIds);
         }
 
         public IPromise LoadChefsRecord()

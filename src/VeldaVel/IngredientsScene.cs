@@ -66,7 +66,7 @@ namespace VeldaVel
 			AssetBundleManager assetManager =  Game.GetComponent<AssetBundleManager> ();
 			LocalizationManager localizationManager = Game.GetComponent<LocalizationManager> ();
 
-			string[] bundlesToCheck = new string[] { "ingredients_bundle" };
+			string[] bundlesToCheck = new string[] { BundleType.INGREDIENTS_BUNDLE };
 			
 			Player player = Game.GetComponent<Player>();
 			// An empty unlocked list leaves the header title untouched and hides the detail area

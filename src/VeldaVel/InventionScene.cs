@@ -264,7 +264,7 @@ namespace VeldaVel
 
 			// Fetch the assets via cache
 			AssetBundleManager assetBundleManager = Game.GetComponent<AssetBundleManager>();
-			string[] bundlesToCheck = new string[] { "ingredients_bundle" };
+			string[] bundlesToCheck = new string[] { BundleType.INGREDIENTS_BUNDLE };
 			assetBundleManager.FetchAssets<Sprite>(bundlesToCheck, availableIngredientIds)
 				.Then(sprites => {
 
@@ -361,7 +361,7 @@ namespace VeldaVel
 		private void UpdateIngredientsList(Ingredient[] currentIngredients, bool initialSetup = false)
 		{
 			AssetBundleManager assetBundleManager = Game.GetComponent<AssetBundleManager>();
-			string[] bundlesToCheck = new string[] { "ingredients_bundle" };
+			string[] bundlesToCheck = new string[] { BundleType.INGREDIENTS_BUNDLE };
 
 			List<InventoryIconData> inventoryIconDataList = new List<InventoryIconData> ();
 
@@ -536,7 +536,7 @@ namespace VeldaVel
 				
 				QuestManager questManager = Game.GetComponent<QuestManager>();
 
-				string[] bundlesToCheck = new string[] { "recipes_bundle" };
+				string[] bundlesToCheck = new string[] { BundleType.RECIPES_BUNDLE };
 
 				// Each callback passes only its own recipe to the quest handler, so with several
 				// matches every recipe counts once.

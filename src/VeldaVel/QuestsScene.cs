@@ -39,7 +39,7 @@ namespace VeldaVel
             _questRecords = new JsonRecord<Quest>();
             // Quest records are loaded from the base_scene_bundle file on each visit before the
             // list is built.
-            _questRecords.LoadAllRecordsFromFile("base_scene_bundle", "quests", assetManager, true)
+            _questRecords.LoadAllRecordsFromFile(BundleType.BASE_SCENE_BUNDLE, "quests", assetManager, true)
             .Then(delegate
             {
                 Quest[] quests = null;

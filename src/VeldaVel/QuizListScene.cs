@@ -38,7 +38,7 @@ namespace VeldaVel
             FameLevel currentFameLevel = FameLevel.GetFameLevel(fameLevelJsonRecord, player.currentFameLevel);
             AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
 
-            _quizListJsonRecord.LoadAllRecordsFromFile("quiz_list_bundle", "quiz", assetManager, false)
+            _quizListJsonRecord.LoadAllRecordsFromFile(BundleType.QUIZ_LIST_BUNDLE, "quiz", assetManager, false)
                 .Then(() =>
                 {
                     string[] keys = _quizListJsonRecord.GetLoadedRecordKeys();
@@ -85,7 +85,7 @@ namespace VeldaVel
                     tryAddIngredientRewardId(currentFameLevel.ingredientUnlocked4);
                     tryAddIngredientRewardId(currentFameLevel.ingredientUnlocked5);
 
-                    string[] ingredientBundleTags = new[] {"ingredients_bundle"};
+                    string[] ingredientBundleTags = new[] {BundleType.INGREDIENTS_BUNDLE};
 
                     // Preloads reward sprites for the current fame level before the list is shown;
                     // the results are not used here.
@@ -98,7 +98,7 @@ namespace VeldaVel
                     // "chef_" + id + "_portrait".
                     if (currentFameLevel.chefUnlocked != null && currentFameLevel.chefUnlocked != string.Empty)
                     {
-                        return assetManager.FetchAsset<Sprite>("chef_icons_bundle",
+                        return assetManager.FetchAsset<Sprite>(BundleType.CHEF_ICONS_BUNDLE,
                         "chef_" + currentFameLevel.chefUnlocked + "_portrait", true, true);
                     }
                     else

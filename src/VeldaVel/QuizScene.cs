@@ -211,7 +211,7 @@ namespace VeldaVel
 
                 UpdateVisibleNavButtons();
                 UpdateDisplayedQuiz(_quizzes.quizQuestions[id], Game.GetComponent<Player>(), true);
-                string[] assetIds = new string[] { "ingredients_bundle" };
+                string[] assetIds = new string[] { BundleType.INGREDIENTS_BUNDLE };
                 // The reward ingredient sprites are prefetched so they are ready before the
                 // loading overlay is hidden.
                 return assetManager.FetchAssets<Sprite>(
@@ -226,7 +226,7 @@ namespace VeldaVel
                 {
                     // This fetch is not awaited. The overlay hides without waiting for the chef
                     // portrait.
-                    assetManager.FetchAsset<Sprite>("chef_icons_bundle", "chef_" + _currentQuizSet.chefUnlocked + "_portrait", true, true);
+                    assetManager.FetchAsset<Sprite>(BundleType.CHEF_ICONS_BUNDLE, "chef_" + _currentQuizSet.chefUnlocked + "_portrait", true, true);
                 }
 
                 Game.instance.loadingOverlay.Hide();
@@ -273,7 +273,7 @@ namespace VeldaVel
                 {
                     if (assetName != null && assetName != String.Empty)
                     {
-                        string[] assetIds = new string[] { "ingredients_bundle" };
+                        string[] assetIds = new string[] { BundleType.INGREDIENTS_BUNDLE };
                         tAssetManager.FetchAsset<Sprite>(
                             assetIds,
                             assetName,
@@ -292,7 +292,7 @@ namespace VeldaVel
                 };
                 if (_currentQuizType == QuizType.DISH)
                 {
-                    assetManager.FetchAsset<Sprite>("dishes_bundle",
+                    assetManager.FetchAsset<Sprite>(BundleType.DISHES_BUNDLE,
                     quiz.dishImage,
                     cacheAssets: false)
                     .Done(asset =>
@@ -313,7 +313,7 @@ namespace VeldaVel
                 }
                 else if (_currentQuizType == QuizType.INGREDIENT)
                 {
-                    string[] assetIds = new string[] { "ingredients_bundle" };
+                    string[] assetIds = new string[] { BundleType.INGREDIENTS_BUNDLE };
                     // The ingredient picture is cached (cacheAssets true), unlike the
                     // dish and trivia pictures.
                     assetManager.FetchAsset<Sprite>(
@@ -327,7 +327,7 @@ namespace VeldaVel
                 }
                 else
                 {
-                    string[] assetIds = new string[] { "quiz_trivia_bundle" };
+                    string[] assetIds = new string[] { BundleType.QUIZ_TRIVIA_BUNDLE };
 
                     assetManager.FetchAsset<Sprite>(
                         assetIds,
@@ -1257,8 +1257,8 @@ namespace VeldaVel
         private void SwitchToBaseScene()
         {
             AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
-            assetManager.UnloadAssetBundle("quiz_scene_bundle", true);
-            assetManager.UnloadAssetBundle("chef_icons_bundle", true);
+            assetManager.UnloadAssetBundle(BundleType.QUIZ_SCENE_BUNDLE, true);
+            assetManager.UnloadAssetBundle(BundleType.CHEF_ICONS_BUNDLE, true);
             SceneSwitcher.SwitchToBaseScene(null, true);
         }
 
@@ -1268,8 +1268,8 @@ namespace VeldaVel
         private void SwitchToQuizListScene()
         {
             AssetBundleManager assetManager = Game.GetComponent<AssetBundleManager>();
-            assetManager.UnloadAssetBundle("quiz_scene_bundle", true);
-            assetManager.UnloadAssetBundle("chef_icons_bundle", true);
+            assetManager.UnloadAssetBundle(BundleType.QUIZ_SCENE_BUNDLE, true);
+            assetManager.UnloadAssetBundle(BundleType.CHEF_ICONS_BUNDLE, true);
             SceneSwitcher.SwitchToQuizListScene();
         }
 

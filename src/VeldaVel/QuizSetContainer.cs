@@ -157,11 +157,11 @@ namespace VeldaVel
 
       if(quizSet.quizIconType == "recipe")
       {
-        bundleToFetchFrom = "recipes_bundle";
+        bundleToFetchFrom = BundleType.RECIPES_BUNDLE;
       }
       else if(quizSet.quizIconType == "ingredient")
       {
-        bundleToFetchFrom = "ingredients_bundle";
+        bundleToFetchFrom = BundleType.INGREDIENTS_BUNDLE;
       }
 
       assetManager.FetchAsset<Sprite>(bundleToFetchFrom, spriteToFetch, true, true)

@@ -141,17 +141,17 @@ namespace VeldaVel {
 			}
 
 			if(currentQuizType == QuizType.INGREDIENT) {
-				var bundles = new string[] { "ingredients_bundle" };
+				var bundles = new string[] { BundleType.INGREDIENTS_BUNDLE };
 				spriteAssets.Add(assetManager.FetchAssets<Sprite>(bundles, ingredientSpriteIds.ToArray(), true, true));
 			}
 			else if(currentQuizType == QuizType.DISH) {
-				spriteAssets.Add(assetManager.FetchAssets<Sprite>("dishes_bundle", dishSpriteIds.ToArray(), true, true));
+				spriteAssets.Add(assetManager.FetchAssets<Sprite>(BundleType.DISHES_BUNDLE, dishSpriteIds.ToArray(), true, true));
 
-				var bundles = new string[] { "ingredients_bundle" };
+				var bundles = new string[] { BundleType.INGREDIENTS_BUNDLE };
 				spriteAssets.Add(assetManager.FetchAssets<Sprite>(bundles, ingredientSpriteIds.ToArray(), true, true));
 			}
 			else {
-				spriteAssets.Add(assetManager.FetchAssets<Sprite>("quiz_trivia_bundle", dishSpriteIds.ToArray(), true, true));
+				spriteAssets.Add(assetManager.FetchAssets<Sprite>(BundleType.QUIZ_TRIVIA_BUNDLE, dishSpriteIds.ToArray(), true, true));
 			}
 			
 			// Rejection of any single fetch rejects the whole set.
@@ -218,7 +218,7 @@ namespace VeldaVel {
 
 			this._jsonRecord.LoadRecordsFromFile(
 				quizQuestionIds, 
-				"quiz_scene_bundle", 
+				BundleType.QUIZ_SCENE_BUNDLE, 
 				"quiz_questions",
 				assetManager,
 				true
@@ -270,7 +270,7 @@ namespace VeldaVel {
 			
 			this._jsonRecord.LoadRecordsFromFile(
 				savedIds.ToArray(), 
-				"quiz_scene_bundle", 
+				BundleType.QUIZ_SCENE_BUNDLE, 
 				"quiz_questions",
 				assetManager,
 				true

@@ -212,7 +212,7 @@ namespace VeldaVel
 
             string[] bundlesToCheck = new string[]
             {
-                "recipes_bundle"
+                BundleType.RECIPES_BUNDLE
             };
 
             List<InventoryIconData> inventoryIconDataList
@@ -351,7 +351,7 @@ namespace VeldaVel
                 // shown first before showing any data.
                 bundlesToCheck = new string[]
                 {
-                    "ingredients_bundle"
+                    BundleType.INGREDIENTS_BUNDLE
                 };
                 // Every ingredient of every shown recipe is loaded up front, because
                 // UpdateShownDetails indexes _ingredientSprites directly and would throw on any

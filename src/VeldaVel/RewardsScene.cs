@@ -153,7 +153,7 @@ namespace VeldaVel
 
             AssetBundleManager assetBundleManager = Game.GetComponent<AssetBundleManager>();
 
-            string[] bundlesToCheck = new string[] { "ingredients_bundle" };
+            string[] bundlesToCheck = new string[] { BundleType.INGREDIENTS_BUNDLE };
             int count = 0;
 
             // There are five slots. A sixth id would leave ingredientIcon null and throw inside
@@ -203,7 +203,7 @@ namespace VeldaVel
             {
                 unlockedChefContainer.SetActive(true);
                 // Chef portraits are looked up by the name pattern chef_<id>_portrait.
-                assetBundleManager.FetchAsset<Sprite>("chef_icons_bundle",
+                assetBundleManager.FetchAsset<Sprite>(BundleType.CHEF_ICONS_BUNDLE,
                                                        "chef_" + _chefRewardId + "_portrait",
                                                        cacheAssets: true)
                 .Then((Sprite tSprite) =>

@@ -58,7 +58,7 @@ namespace VeldaVel
 		}
 
 		public static void SwitchToAlbumScene(string chefToShow=null) {
-			string[] bundlesToLoad = new string[] { "chef_poses_bundle"};
+			string[] bundlesToLoad = new string[] { BundleType.CHEF_POSES_BUNDLE};
 			Game.instance.loadingOverlay.Show(true);
 			SceneParameters sceneParameters = new SceneParameters(new { chefToShow });
 
@@ -66,7 +66,7 @@ namespace VeldaVel
 		}
 
 		public static void ShowPostcardScene(PlayerPostcard postcard, Sprite sprite, Sprite borderSprite, string chefId, int gainedFame=0, bool playConfetti=false, UnityAction toCallOnSequenceEnded=null) {
-			string[] bundlesToLoad = new string[] { "chef_poses_bundle"};
+			string[] bundlesToLoad = new string[] { BundleType.CHEF_POSES_BUNDLE};
 			SceneParameters sceneParameters = new SceneParameters(new { postcard, sprite, borderSprite, chefId, gainedFame, playConfetti, toCallOnSequenceEnded });
 
 			Game.instance.loadingOverlay.Show(false);
@@ -75,7 +75,7 @@ namespace VeldaVel
 
 		public static void SwitchToChefPackingScene(UnityAction<PackedItem> tToCallOnChosenChef, PackedItem tSelectedChef=null) {
 			Game.instance.loadingOverlay.Show(true);
-			string[] bundlesToLoad = new string[] { BundleType.CHEF_ICONS_BUNDLE, "chef_poses_bundle" };
+			string[] bundlesToLoad = new string[] { BundleType.CHEF_ICONS_BUNDLE, BundleType.CHEF_POSES_BUNDLE };
 			SceneParameters sceneParameters = new SceneParameters(new { toCallOnChosenChef = tToCallOnChosenChef, selectedChef = tSelectedChef });
 
 			Wellador.SceneManager.LoadScene("ChefPackingScene", sceneParameters, CreateBundleLoadingParameter(bundlesToLoad), Wellador.LoadSceneType.PUSH);
